@@ -85,7 +85,7 @@ namespace Screens
 		/// </summary>
 		private void SetMode(Screen ownerType, bool isLeft)
 		{
-			if (ownerType is MultiTaskWindows1.Screens.Basket)
+			if (ownerType is Basket)
 			{
 				Game1.GameTypeName = "Fruit Catch";
 
@@ -114,7 +114,7 @@ namespace Screens
 				m_sprites.Add(ButtonCreator.GetButton(buttonType, 96, new Vector2(60, 165), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
-			else if (ownerType is MultiTaskWindows1.Screens.Flier)
+			else if (ownerType is Flier)
 			{
 				Game1.GameTypeName = "Flying Pea";
 
@@ -155,7 +155,7 @@ namespace Screens
 				m_sprites.Add(ButtonCreator.GetButton(leftButtonType, 48, new Vector2(134, 175), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
-			else if (ownerType is MultiTaskWindows1.Screens.Jumper)
+			else if (ownerType is Jumper)
 			{
 				Game1.GameTypeName = "Roof Jump";
 
@@ -189,7 +189,7 @@ namespace Screens
 				m_sprites.Add(ButtonCreator.GetButton(leftButtonType, 48, new Vector2(134, 175), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
-			else if (ownerType is MultiTaskWindows1.Screens.Match)
+			else if (ownerType is Match)
 			{
 				Game1.GameTypeName = "Body Match";
 
@@ -264,7 +264,7 @@ namespace Screens
 				m_sprites.Add(ButtonCreator.GetButton(leftButtonType, 48, new Vector2(134, 220), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
-			else if (ownerType is MultiTaskWindows1.Screens.SpinShooter)
+			else if (ownerType is SpinShooter)
 			{
 				Game1.GameTypeName = "Spin Shooter";
 
@@ -293,7 +293,7 @@ namespace Screens
 				m_sprites.Add(ButtonCreator.GetButton(buttonType, 96, new Vector2(60, 165), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
-			else if (ownerType is MultiTaskWindows1.Screens.Superguy)
+			else if (ownerType is Superguy)
 			{
 				Game1.GameTypeName = "Super Flier";
 
@@ -317,7 +317,7 @@ namespace Screens
 				m_sprites.Add(ButtonCreator.GetButton(buttonType, 96, new Vector2(60, 165), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
-			else if (ownerType is MultiTaskWindows1.Screens.Targets)
+			else if (ownerType is Targets)
 			{
 				Game1.GameTypeName = "Monster Targets";
 
@@ -340,7 +340,7 @@ namespace Screens
 				m_sprites.Add(ButtonCreator.GetButton(buttonType, 96, new Vector2(60, 165), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
-			else if (ownerType is MultiTaskWindows1.Screens.Fence)
+			else if (ownerType is Fence)
 			{
 				Game1.GameTypeName = "Beam Fence";
 
@@ -403,7 +403,7 @@ namespace Screens
 		/// </summary>
 		private void SetModeBackup(Screen ownerType, bool isLeft)
 		{
-			if (ownerType is MultiTaskWindows1.Screens.Basket)
+			if (ownerType is Basket)
 			{
 				m_sprites.Add(SpriteManager.GetSprite("images/games/basketBg", SceneRenderer.GetCameraPosition(), 0.0f));
 				m_sprites.Last().SurfaceScale = SceneRenderer.GetScreenDim();
@@ -421,7 +421,7 @@ namespace Screens
 				m_sprites.Add(ButtonCreator.GetButton(buttonType, 80, new Vector2(300, 165), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
-			else if (ownerType is MultiTaskWindows1.Screens.Flier)
+			else if (ownerType is Flier)
 			{
 				m_sprites.Add(SpriteManager.GetSprite("images/games/flierBg", SceneRenderer.GetCameraPosition(), 0.0f));
 				m_sprites.Last().SurfaceScale = SceneRenderer.GetScreenDim();
@@ -451,7 +451,7 @@ namespace Screens
 				m_sprites.Add(ButtonCreator.GetButton(leftButtonType, 40, new Vector2(315, 165), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
-			else if (ownerType is MultiTaskWindows1.Screens.Jumper)
+			else if (ownerType is Jumper)
 			{
 				m_sprites.Add(SpriteManager.GetSprite("images/games/jumperBg", SceneRenderer.GetCameraPosition(), 0.0f));
 				m_sprites.Last().SurfaceScale = SceneRenderer.GetScreenDim();
@@ -479,7 +479,7 @@ namespace Screens
 				m_sprites.Add(ButtonCreator.GetButton(leftButtonType, 40, new Vector2(207, 125), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
-			else if (ownerType is MultiTaskWindows1.Screens.Match)
+			else if (ownerType is Match)
 			{
 				m_sprites.Add(SpriteManager.GetSprite("images/games/matchBg", SceneRenderer.GetCameraPosition(), 0.0f));
 				m_sprites.Last().SurfaceScale = SceneRenderer.GetScreenDim();
@@ -539,7 +539,7 @@ namespace Screens
 				m_sprites.Add(ButtonCreator.GetButton(leftButtonType, 40, new Vector2(390, 210), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
-			else if (ownerType is MultiTaskWindows1.Screens.SpinShooter)
+			else if (ownerType is SpinShooter)
 			{
 				m_sprites.Add(SpriteManager.GetSprite("images/games/spinShootBg", SceneRenderer.GetCameraPosition(), 0.0f));
 				m_sprites.Last().SurfaceScale = SceneRenderer.GetScreenDim();
@@ -561,7 +561,7 @@ namespace Screens
 				m_sprites.Add(ButtonCreator.GetButton(buttonType, 80, new Vector2(150, 130), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
-			else if (ownerType is MultiTaskWindows1.Screens.Superguy)
+			else if (ownerType is Superguy)
 			{
 				m_sprites.Add(SpriteManager.GetSprite("images/games/superguyBg", SceneRenderer.GetCameraPosition(), 0.0f));
 				m_sprites.Last().SurfaceScale = SceneRenderer.GetScreenDim();
@@ -579,7 +579,7 @@ namespace Screens
 				m_sprites.Add(ButtonCreator.GetButton(buttonType, 80, new Vector2(390, 130), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
-			else if (ownerType is MultiTaskWindows1.Screens.Targets)
+			else if (ownerType is Targets)
 			{
 				m_sprites.Add(SpriteManager.GetSprite("images/games/targetBg", SceneRenderer.GetCameraPosition(), 0.0f));
 				m_sprites.Last().SurfaceScale = SceneRenderer.GetScreenDim();
@@ -597,7 +597,7 @@ namespace Screens
 				m_sprites.Add(ButtonCreator.GetButton(buttonType, 80, new Vector2(380, 130), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
-			else if (ownerType is MultiTaskWindows1.Screens.Fence)
+			else if (ownerType is Fence)
 			{
 				m_sprites.Add(SpriteManager.GetSprite("images/games/fenceBg", SceneRenderer.GetCameraPosition(), 0.0f));
 				m_sprites.Last().SurfaceScale = SceneRenderer.GetScreenDim();
@@ -725,22 +725,22 @@ namespace Screens
 
 					// A fresh instance of the same game type as the owner is created for practice.
 					Screen practiceGame = null;
-					if (owner is MultiTaskWindows1.Screens.Basket)
-						practiceGame = new MultiTaskWindows1.Screens.Basket();
-					else if (owner is MultiTaskWindows1.Screens.Flier)
-						practiceGame = new MultiTaskWindows1.Screens.Flier();
-					else if (owner is MultiTaskWindows1.Screens.Jumper)
-						practiceGame = new MultiTaskWindows1.Screens.Jumper();
-					else if (owner is MultiTaskWindows1.Screens.Match)
-						practiceGame = new MultiTaskWindows1.Screens.Match();
-					else if (owner is MultiTaskWindows1.Screens.SpinShooter)
-						practiceGame = new MultiTaskWindows1.Screens.SpinShooter();
-					else if (owner is MultiTaskWindows1.Screens.Superguy)
-						practiceGame = new MultiTaskWindows1.Screens.Superguy();
-					else if (owner is MultiTaskWindows1.Screens.Targets)
-						practiceGame = new MultiTaskWindows1.Screens.Targets();
-					else if (owner is MultiTaskWindows1.Screens.Fence)
-						practiceGame = new MultiTaskWindows1.Screens.Fence();
+					if (owner is Basket)
+						practiceGame = new Basket();
+					else if (owner is Flier)
+						practiceGame = new Flier();
+					else if (owner is Jumper)
+						practiceGame = new Jumper();
+					else if (owner is Match)
+						practiceGame = new Match();
+					else if (owner is SpinShooter)
+						practiceGame = new SpinShooter();
+					else if (owner is Superguy)
+						practiceGame = new Superguy();
+					else if (owner is Targets)
+						practiceGame = new Targets();
+					else if (owner is Fence)
+						practiceGame = new Fence();
 
 					practiceGame.OnRegainFocus("");
 					new PracticeModeLayer();

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using MathTools;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
-using DataStructs;
 using MultiTaskWindows1;
 
 namespace Screens

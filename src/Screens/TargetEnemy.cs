@@ -2,7 +2,6 @@ using System;
 using Renderer;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework;
-using Renderer.Particles;
 using Microsoft.Xna.Framework.Audio;
 
 namespace Screens

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework.GamerServices;
 
 using Renderer;
-using Renderer.Particles;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
