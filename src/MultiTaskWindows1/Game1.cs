@@ -518,12 +518,13 @@ namespace MultiTaskWindows1 {
 
         /// <summary>
         /// Both stacks must be non-empty, because both tops are inspected even when only one is
-        /// popped. The score resets to 0 unless either top is a PauseScreen or TimedModeLayer. The
-        /// string s goes to the screen that regains focus.
+        /// popped. The score resets to 0 unless either top is a PauseScreen, TimedModeLayer or
+        /// GenericErrScreen. The string s goes to the screen that regains focus.
         /// </summary>
         public static void PopScreen(string s) {
             if (m_stkScreens1.Last() is PauseScreen || m_stkScreens2.Last() is PauseScreen ||
-                m_stkScreens1.Last() is TimedModeLayer || m_stkScreens2.Last() is TimedModeLayer) {
+                m_stkScreens1.Last() is TimedModeLayer || m_stkScreens2.Last() is TimedModeLayer ||
+                m_stkScreens1.Last() is GenericErrScreen || m_stkScreens2.Last() is GenericErrScreen) {
             }
             else {
                 Score = 0;

@@ -26,6 +26,7 @@ namespace Renderer
             m_graphics = graphics;
             m_batch = batch;
             m_content = content;
+            fonts.Reset();
         }
 
         internal static SpriteBatch GetSpriteBatch()

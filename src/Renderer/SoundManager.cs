@@ -25,6 +25,7 @@ namespace Renderer
         public static void Initialize(ContentManager content)
         {
             m_content = content;
+            m_queue.Clear();
         }
 
         public static SoundEffect GetSoundEffect(string name)

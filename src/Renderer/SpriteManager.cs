@@ -41,6 +41,8 @@ namespace Renderer
         {
             m_device = device;
             m_content = content;
+            m_textures.Clear();
+            m_queue.Clear();
         }
 
         public static SpriteImage GetImage(string name)

@@ -12,6 +12,14 @@ namespace Renderer
     {
         private static FontSystem m_sans, m_bold, m_mono;
 
+        /// <summary>
+        /// Drops the fonts rendered for an earlier graphics device.
+        /// </summary>
+        internal static void Reset()
+        {
+            m_sans = m_bold = m_mono = null;
+        }
+
         private static FontSystem Load(string file)
         {
             FontSystem system = new FontSystem();

@@ -116,9 +116,8 @@ namespace Screens
         // Game logic updated here
         public override void Update(TimeTracker gameTime)
         {
+            // Scrolling runs at 60 units per second.
             m_fOffset += gameTime.FractionOfSecond * 60f;
-            // Scrolling runs at 60 units per second and stops at 660.
-            m_fOffset = Math.Min(m_fOffset, 660);
 
             if (m_fOffset > m_fExitPos && !m_bExit)
             {
@@ -128,10 +127,8 @@ namespace Screens
 
             if (m_bExit)
             {
+                // Fades out over a second, then the screen pops.
                 m_fFadeTimer -= gameTime.FractionOfSecond;
-                // The timer is set straight to -1, so once exiting the screen pops on this same
-                // update with no fade-out.
-                m_fFadeTimer = -1f;
             }
             else
                 m_fFadeTimer += gameTime.FractionOfSecond;

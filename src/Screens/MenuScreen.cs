@@ -39,8 +39,9 @@ namespace Screens
 		RenderSprite m_sizeStrip;
 		RenderSprite m_sizeMarker;
 
-		// Keep track of this color to modulate with the sprite
-		Color sharedColor;
+		// Keep track of this color to modulate with the sprite; static, so the panel that spans
+		// both halves shows the last colour picked on each
+		static Color sharedColor;
 
 		RenderSprite m_burst;
 		float m_spinSpeed;
