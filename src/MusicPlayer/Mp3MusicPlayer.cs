@@ -26,7 +26,9 @@ namespace MusicPlayer
             m_songs = new List<Song>();
             foreach (string track in tracks)
             {
-                m_songs.Add(Song.FromUri(track, new Uri(Path.Combine("Content", track + ".ogg"), UriKind.Relative)));
+                // MediaPlayer takes only a relative path, and opens it from the working folder.
+                string file = Path.Combine(AppContext.BaseDirectory, "Content", track + ".ogg");
+                m_songs.Add(Song.FromUri(track, new Uri(Path.GetRelativePath(Directory.GetCurrentDirectory(), file), UriKind.Relative)));
             }
             m_bLoop = loop;
             m_iTrack = 0;
