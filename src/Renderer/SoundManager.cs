@@ -25,6 +25,8 @@ namespace Renderer
         public static void Initialize(ContentManager content)
         {
             m_content = content;
+            // A new game has a new audio context, so sounds loaded for an earlier one are gone.
+            m_sounds.Clear();
             m_queue.Clear();
         }
 
