@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
 using MultiTaskWindows1;
 using Renderer;
 using Screens;
@@ -72,8 +75,21 @@ namespace MultiTaskWindows1.Tests
             return Game1.PeekScreen();
         }
 
+        /// <summary>
+        /// MonoGame expects one game a process: the next game's audio context reuses buffer ids,
+        /// so this game's music and sounds are freed while its own context is still alive.
+        /// </summary>
         public void Dispose()
         {
+            MediaPlayer.Stop();
+            foreach (Song song in (List<Song>)typeof(MusicPlayer.Mp3MusicPlayer).GetField("m_songs", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+            {
+                song.Dispose();
+            }
+            foreach (SoundEffect sound in ((Dictionary<string, SoundEffect>)typeof(SoundManager).GetField("m_sounds", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Values)
+            {
+                sound.Dispose();
+            }
             Game.Dispose();
         }
     }
