@@ -184,16 +184,14 @@ namespace MultiTaskWindows1.Tests
                 Func<double> seconds = () => ((GameTime)gameTime.GetValue(run.Game)).TotalGameTime.TotalSeconds;
                 while (seconds() < 4.95)
                 {
-                    Assert.IsType<SplashScreen>(run.Top(true));
-                    Assert.IsType<SplashScreen>(run.Top(false));
+                    run.AssertTops<SplashScreen>();
                     run.Step();
                 }
                 while (seconds() < 5.3)
                 {
                     run.Step();
                 }
-                Assert.IsType<PressStartScreen>(run.Top(true));
-                Assert.IsType<PressStartScreen>(run.Top(false));
+                run.AssertTops<PressStartScreen>();
             }
         }
 

@@ -48,6 +48,24 @@ namespace MultiTaskWindows1.Tests
         }
 
         /// <summary>
+        /// Steps until done holds, failing past maxFrames.
+        /// </summary>
+        public void Until(Func<bool> done, int maxFrames = 400)
+        {
+            for (int i = 0; i < maxFrames && !done(); i++)
+            {
+                Step();
+            }
+            Assert.True(done(), "condition not reached in " + maxFrames + " frames");
+        }
+
+        public void AssertTops<T>()
+        {
+            Assert.IsType<T>(Top(true));
+            Assert.IsType<T>(Top(false));
+        }
+
+        /// <summary>
         /// Holds a key (an xdotool key name) on the game's window across frames, then lets go.
         /// </summary>
         public void Hold(string key, int frames = 6)

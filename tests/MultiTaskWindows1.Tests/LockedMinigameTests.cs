@@ -307,8 +307,7 @@ namespace MultiTaskWindows1.Tests
         static void NextRound(GameRunner run)
         {
             run.Hold("Return");
-            Assert.IsType<GameScreen>(run.Top(true));
-            Assert.IsType<GameScreen>(run.Top(false));
+            run.AssertTops<GameScreen>();
             Press(run, "space", "Return");
         }
 

@@ -39,30 +39,15 @@ namespace MultiTaskWindows1.Tests
             return s[s.Count - 2];
         }
 
-        internal static void Until(GameRunner run, Func<bool> done, int maxFrames)
-        {
-            for (int i = 0; i < maxFrames && !done(); i++)
-            {
-                run.Step();
-            }
-            Assert.True(done(), "condition not reached in " + maxFrames + " frames");
-        }
-
-        internal static void Both<T>(GameRunner run)
-        {
-            Assert.IsType<T>(run.Top(true));
-            Assert.IsType<T>(run.Top(false));
-        }
-
         /// <summary>A new game taken past the splash and Press Start to the select grid.</summary>
         internal static GameRunner ToGrid()
         {
             GameRunner run = new GameRunner();
             try
             {
-                Until(run, () => run.Top(true) is PressStartScreen, 600);
+                run.Until(() => run.Top(true) is PressStartScreen, 600);
                 run.Hold("Escape");
-                Both<GameScreen>(run);
+                run.AssertTops<GameScreen>();
                 return run;
             }
             catch
@@ -79,10 +64,10 @@ namespace MultiTaskWindows1.Tests
             {
                 using (GameRunner run = new GameRunner())
                 {
-                    Until(run, () => run.Top(true) is PressStartScreen && run.Top(false) is PressStartScreen, 600);
+                    run.Until(() => run.Top(true) is PressStartScreen && run.Top(false) is PressStartScreen, 600);
                     ControlManager.ActiveMenuIndex = 3; // as if another pad had been the active one
                     run.Hold("Return");
-                    Both<GameScreen>(run);
+                    run.AssertTops<GameScreen>();
                     Assert.Equal(0, ControlManager.ActiveMenuIndex); // the keyboard is controller one
                 }
             }
@@ -105,7 +90,7 @@ namespace MultiTaskWindows1.Tests
                 Assert.False(Get<bool>(rightGrid, "m_bConfirmSelect"));
                 run.Hold("Down");   // right stick: slot 0 -> 3 (Spin Shooter)
                 run.Hold("Return"); // A confirms the right half
-                Until(run, () => run.Top(true) is ControlScreen && run.Top(false) is ControlScreen, 300);
+                run.Until(() => run.Top(true) is ControlScreen && run.Top(false) is ControlScreen, 300);
                 Assert.IsType<Superguy>(Under(true));
                 Assert.IsType<SpinShooter>(Under(false));
             }
@@ -119,18 +104,18 @@ namespace MultiTaskWindows1.Tests
                 run.Hold("a"); // slot 0 -> 2
                 run.Hold("s"); // slot 2 -> 5, locked in trial
                 run.Hold("space");
-                Both<UpsellScreen>(run);
+                run.AssertTops<UpsellScreen>();
 
                 run.Hold("Return"); // Purchase, nobody signed in
                 Assert.IsType<GenericErrScreen>(run.Top(true));
                 Assert.IsType<UpsellScreen>(run.Top(false)); // Purchase acts on the left half only
                 run.Hold("Return"); // dismisses the error
-                Both<UpsellScreen>(run);
+                run.AssertTops<UpsellScreen>();
 
                 run.Hold("s");      // Cancel
                 run.Hold("Return");
                 run.Step(10);
-                Both<GameScreen>(run);
+                run.AssertTops<GameScreen>();
             }
         }
 
@@ -154,7 +139,7 @@ namespace MultiTaskWindows1.Tests
             using (GameRunner run = ToGrid())
             {
                 run.Hold("Escape");
-                Both<MenuScreen>(run);
+                run.AssertTops<MenuScreen>();
                 Screen left = run.Top(true), right = run.Top(false);
                 Assert.Equal("Purchase", Get<List<string>>(left, "m_text")[0]); // a trial
 
@@ -180,7 +165,7 @@ namespace MultiTaskWindows1.Tests
 
                 run.Hold("w"); run.Hold("w"); run.Hold("w"); // Return
                 run.Hold("Return");
-                Both<GameScreen>(run);
+                run.AssertTops<GameScreen>();
             }
         }
 
@@ -192,15 +177,15 @@ namespace MultiTaskWindows1.Tests
                 run.Hold("Escape");
                 run.Hold("w"); run.Hold("w"); run.Hold("w"); // up wraps: Exit, Other Games, Credits
                 run.Hold("Return");
-                Both<CreditsScreen>(run);
+                run.AssertTops<CreditsScreen>();
                 Assert.True(Get<float>(run.Top(true), "m_fOffset") > 0); // scrolling
 
                 run.Hold("BackSpace");
-                Both<CreditsScreen>(run); // fading, not gone at once
-                Until(run, () => run.Top(true) is MenuScreen && run.Top(false) is MenuScreen, 120);
+                run.AssertTops<CreditsScreen>(); // fading, not gone at once
+                run.Until(() => run.Top(true) is MenuScreen && run.Top(false) is MenuScreen, 120);
 
                 run.Hold("Return");
-                Both<CreditsScreen>(run);
+                run.AssertTops<CreditsScreen>();
                 Screen credits = run.Top(true);
                 // Skips the ~26 s scroll to half a second before its end (set by Draw).
                 foreach (bool left in new[] { true, false })
@@ -208,9 +193,9 @@ namespace MultiTaskWindows1.Tests
                     Screen c = run.Top(left);
                     c.GetType().GetField("m_fOffset", ANY).SetValue(c, Get<float>(c, "m_fExitPos") - 30f);
                 }
-                Until(run, () => Get<bool>(credits, "m_bExit"), 90);
-                Both<CreditsScreen>(run);
-                Until(run, () => run.Top(true) is MenuScreen && run.Top(false) is MenuScreen, 120);
+                run.Until(() => Get<bool>(credits, "m_bExit"), 90);
+                run.AssertTops<CreditsScreen>();
+                run.Until(() => run.Top(true) is MenuScreen && run.Top(false) is MenuScreen, 120);
             }
         }
 
@@ -222,7 +207,7 @@ namespace MultiTaskWindows1.Tests
                 run.Hold("Escape");
                 run.Hold("w"); run.Hold("w"); // Other Games
                 run.Hold("Return");
-                Both<GameAds>(run);
+                run.AssertTops<GameAds>();
                 Func<int> advert = () => GetStatic<int>(typeof(GameAds), "m_iOtherGame");
                 Assert.Equal(0, advert());
                 run.Hold("a");
@@ -232,7 +217,7 @@ namespace MultiTaskWindows1.Tests
                 run.Hold("d");
                 Assert.Equal(1, advert());
                 run.Hold("BackSpace");
-                Both<MenuScreen>(run);
+                run.AssertTops<MenuScreen>();
 
                 run.Hold("s"); // Exit Game
                 run.Hold("Return");
@@ -249,16 +234,16 @@ namespace MultiTaskWindows1.Tests
                 run.Hold("Tab"); // Timer mode
                 run.Hold("d"); run.Hold("space");     // left: Super Flier
                 run.Hold("Down"); run.Hold("Return"); // right: Spin Shooter
-                Until(run, () => run.Top(true) is ControlScreen && run.Top(false) is ControlScreen, 300);
+                run.Until(() => run.Top(true) is ControlScreen && run.Top(false) is ControlScreen, 300);
 
                 run.Hold("Tab"); // Swap Sides
-                Both<ControlScreen>(run);
+                run.AssertTops<ControlScreen>();
                 Screen leftGame = Under(true);
                 Assert.IsType<SpinShooter>(leftGame);
                 Assert.IsType<Superguy>(Under(false));
 
                 run.Hold("Return"); // Ready
-                Both<PracticeModeLayer>(run);
+                run.AssertTops<PracticeModeLayer>();
                 List<Screen> s = Stack(true);
                 Assert.IsType<SpinShooter>(s[s.Count - 2]);
                 Assert.NotSame(leftGame, s[s.Count - 2]); // a practice copy
@@ -268,7 +253,7 @@ namespace MultiTaskWindows1.Tests
                 Assert.Equal(120000, Game1.ModeTimer);
 
                 Game1.PreTimer = 100; // skips the rest of the 10 s practice
-                Until(run, () => run.Top(true) is TimedModeLayer && run.Top(false) is TimedModeLayer, 60);
+                run.Until(() => run.Top(true) is TimedModeLayer && run.Top(false) is TimedModeLayer, 60);
                 Assert.Same(leftGame, Under(true));
                 run.Step(10);
                 Assert.True(Game1.ModeTimer < 120000);

@@ -42,15 +42,6 @@ namespace MultiTaskWindows1.Tests
             return s[s.Count - 1 - down];
         }
 
-        static void StepUntil(GameRunner run, Func<bool> done, int maxFrames = 400)
-        {
-            for (int i = 0; i < maxFrames && !done(); i++)
-            {
-                run.Step();
-            }
-            Assert.True(done(), "condition not reached in " + maxFrames + " frames");
-        }
-
         /// <summary>
         /// Holds back a game's own spawning (fruit, grubs, spheres) so only the things a test
         /// places are in play.
@@ -74,7 +65,7 @@ namespace MultiTaskWindows1.Tests
         /// </summary>
         static Screen StartRound(GameRunner run, int left, int right, bool timer)
         {
-            StepUntil(run, () => run.Top(true) is PressStartScreen, 400);
+            run.Until(() => run.Top(true) is PressStartScreen, 400);
             run.Hold("Escape");
             run.Step(3);
             if (timer)
@@ -86,7 +77,7 @@ namespace MultiTaskWindows1.Tests
             run.Hold("space");
             foreach (string k in RightPath[right]) run.Hold(k);
             run.Hold("Return");
-            StepUntil(run, () => run.Top(true) is ControlScreen && run.Top(false) is ControlScreen, 200);
+            run.Until(() => run.Top(true) is ControlScreen && run.Top(false) is ControlScreen, 200);
             run.Hold("Return");
             Assert.IsType<PracticeModeLayer>(run.Top(true));
             Assert.True(Game1.PreTimer > 0);
@@ -102,7 +93,7 @@ namespace MultiTaskWindows1.Tests
         static Screen EndPractice(GameRunner run)
         {
             Game1.PreTimer = 300;
-            StepUntil(run, () => !Stack(true).Exists(x => x is PracticeModeLayer), 60);
+            run.Until(() => !Stack(true).Exists(x => x is PracticeModeLayer), 60);
             Assert.Equal(Game1.LivesModeOn, Game1.ModeTimer <= 0);
             return Below(true, Game1.LivesModeOn ? 0 : 1);
         }
@@ -136,7 +127,7 @@ namespace MultiTaskWindows1.Tests
         static void Miss(GameRunner run, Basket b)
         {
             Fruit(b, CatcherX(b) + 200, 550);
-            StepUntil(run, () => FruitCount(b) == 0, 60);
+            run.Until(() => FruitCount(b) == 0, 60);
         }
 
         [Fact]
@@ -153,7 +144,7 @@ namespace MultiTaskWindows1.Tests
                 Fruit(b, 80, 0);
                 Assert.True(CatcherX(b) - 80 > 100);
                 run.Hold("a", 20);
-                StepUntil(run, () => FruitCount(b) == 0, 200);
+                run.Until(() => FruitCount(b) == 0, 200);
                 Assert.Equal(1f, Game1.Score);
                 Assert.Equal("Score: 1", Get(b, "m_scoreString"));
                 Assert.True(Chewing(b), "no chew after the catch");
@@ -178,7 +169,7 @@ namespace MultiTaskWindows1.Tests
             {
                 Basket p = Assert.IsType<Basket>(StartRound(run, 4, 3, true));
                 Fruit(p, CatcherX(p), 550);
-                StepUntil(run, () => FruitCount(p) == 0, 60);
+                run.Until(() => FruitCount(p) == 0, 60);
                 Assert.True(Chewing(p), "practice fruit not caught");
                 Miss(run, p);
                 Assert.Equal(0f, Game1.Score);
@@ -206,7 +197,7 @@ namespace MultiTaskWindows1.Tests
         /// </summary>
         static float Fall(GameRunner run, Jumper j)
         {
-            StepUntil(run, () => Grounded(j), 120);
+            run.Until(() => Grounded(j), 120);
             List<RenderSprite> roofs = (List<RenderSprite>)Get(j, "m_buildings");
             for (int i = 0; i < roofs.Count; i++)
             {
@@ -215,7 +206,7 @@ namespace MultiTaskWindows1.Tests
                 roofs[i].Position = new Vector2((i == 0 ? -200 : 220) + size.X / 2, 640 - size.Y / 2);
             }
             float before = 0;
-            StepUntil(run, () => { if ((int)Get(j, "m_iBlinkTimer") > 0) return true; before = Score(j); return false; }, 200);
+            run.Until(() => { if ((int)Get(j, "m_iBlinkTimer") > 0) return true; before = Score(j); return false; }, 200);
             return before;
         }
 
@@ -229,7 +220,7 @@ namespace MultiTaskWindows1.Tests
                 Assert.Equal(3, Lives(p));
 
                 Jumper j = Assert.IsType<Jumper>(EndPractice(run));
-                StepUntil(run, () => Grounded(j), 120);
+                run.Until(() => Grounded(j), 120);
                 float roofY = Runner(j).Y;
                 run.Hold("space");
                 Assert.True(Runner(j).Y < roofY - 30, "no jump");
@@ -240,7 +231,7 @@ namespace MultiTaskWindows1.Tests
 
                 // Respawned over the wall, the runner falls again.
                 TrimToLastLife(j);
-                StepUntil(run, RoundOver, 200);
+                run.Until(RoundOver, 200);
                 Assert.Equal(0, Lives(j));
             }
         }
@@ -280,7 +271,7 @@ namespace MultiTaskWindows1.Tests
         {
             Grub(s, 440, 320);
             run.Hold("d", 40);
-            StepUntil(run, () => GrubCount(s) == 0, 30);
+            run.Until(() => GrubCount(s) == 0, 30);
             Assert.True(((List<AnimatedRenderSprite>)Get(s, "m_explode"))[0].Position.X > 300, "grub not shot");
         }
 
@@ -288,7 +279,7 @@ namespace MultiTaskWindows1.Tests
         static void GrubReaches(GameRunner run, SpinShooter s)
         {
             Grub(s, 240, 220);
-            StepUntil(run, () => GrubCount(s) == 0, 120);
+            run.Until(() => GrubCount(s) == 0, 120);
         }
 
         [Fact]
@@ -357,7 +348,7 @@ namespace MultiTaskWindows1.Tests
         {
             SphereOver(g);
             float before = 0;
-            StepUntil(run, () => { if (Blink(g) > 0) return true; before = Score(g); return false; }, 120);
+            run.Until(() => { if (Blink(g) > 0) return true; before = Score(g); return false; }, 120);
             return before;
         }
 
@@ -375,7 +366,7 @@ namespace MultiTaskWindows1.Tests
                 float x = Flier(g).Position.X;
                 run.Hold("a", 20);
                 Assert.True(Flier(g).Position.X < x - 150, "flier did not move");
-                StepUntil(run, () => Spheres(g) == 0, 200);
+                run.Until(() => Spheres(g) == 0, 200);
                 Assert.Equal(3, Lives(g));
 
                 Hit(run, g);
@@ -383,7 +374,7 @@ namespace MultiTaskWindows1.Tests
                 Assert.False(RoundOver());
 
                 TrimToLastLife(g);
-                StepUntil(run, () => Blink(g) <= 0, 200);
+                run.Until(() => Blink(g) <= 0, 200);
                 Hit(run, g);
                 Assert.Equal(0, Lives(g));
                 Assert.True(RoundOver());

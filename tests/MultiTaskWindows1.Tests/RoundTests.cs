@@ -36,21 +36,6 @@ namespace MultiTaskWindows1.Tests
             return (bool)Field(typeof(Game1), "m_bEndRound");
         }
 
-        private static void StepUntil(GameRunner run, Func<bool> done, int maxFrames)
-        {
-            for (int i = 0; i < maxFrames && !done(); i++)
-            {
-                run.Step();
-            }
-            Assert.True(done(), "condition not reached in " + maxFrames + " frames");
-        }
-
-        private static void AssertTops<T>(GameRunner run)
-        {
-            Assert.IsType<T>(run.Top(true));
-            Assert.IsType<T>(run.Top(false));
-        }
-
         /// <summary>
         /// From the start to Super Flier on both halves (grid slot 1, the right of the random
         /// tile): past the splash, Start, each stick right, X and A, then Ready. Practice is
@@ -59,9 +44,9 @@ namespace MultiTaskWindows1.Tests
         private static void StartSuperFliers(GameRunner run, bool timerMode = false)
         {
             Game1.PracticeModeEnabled = false;
-            StepUntil(run, () => run.Top(true) is PressStartScreen, 600);
+            run.Until(() => run.Top(true) is PressStartScreen, 600);
             run.Hold("Escape");
-            AssertTops<GameScreen>(run);
+            run.AssertTops<GameScreen>();
             if (timerMode)
             {
                 run.Hold("Tab");
@@ -71,15 +56,15 @@ namespace MultiTaskWindows1.Tests
             run.Hold("Right");
             run.Hold("space");
             run.Hold("Return");
-            StepUntil(run, () => run.Top(true) is ControlScreen && run.Top(false) is ControlScreen, 300);
+            run.Until(() => run.Top(true) is ControlScreen && run.Top(false) is ControlScreen, 300);
             run.Hold("Return");
             if (timerMode)
             {
-                AssertTops<TimedModeLayer>(run);
+                run.AssertTops<TimedModeLayer>();
             }
             else
             {
-                AssertTops<Superguy>(run);
+                run.AssertTops<Superguy>();
             }
         }
 
@@ -93,18 +78,18 @@ namespace MultiTaskWindows1.Tests
                 try
                 {
                     StartSuperFliers(run);
-                    StepUntil(run, () => Game1.Score > 0.5f, 200);
+                    run.Until(() => Game1.Score > 0.5f, 200);
 
                     run.Hold("Escape");
-                    AssertTops<PauseScreen>(run);
+                    run.AssertTops<PauseScreen>();
                     float score = Game1.Score;
                     run.Step(30);
                     Assert.Equal(score, Game1.Score);
 
                     run.Hold("Return"); // Unpause
-                    AssertTops<Superguy>(run);
+                    run.AssertTops<Superguy>();
                     Assert.True(Game1.Score >= score, "score lost on unpause");
-                    StepUntil(run, () => Game1.Score > score + 0.1f, 100);
+                    run.Until(() => Game1.Score > score + 0.1f, 100);
 
                     // A gamer who may purchase: the store opens, no error screen.
                     SignedInGamer gamer = new SignedInGamer { PlayerIndex = PlayerIndex.One, IsSignedInToLive = true };
@@ -114,12 +99,12 @@ namespace MultiTaskWindows1.Tests
                     run.Hold("Escape");
                     run.Hold("s");
                     run.Hold("Return"); // Purchase
-                    AssertTops<PauseScreen>(run);
+                    run.AssertTops<PauseScreen>();
                     Assert.Contains("Marketplace", console.ToString());
 
                     run.Hold("s");
                     run.Hold("Return"); // Return to Level Select
-                    AssertTops<GameScreen>(run);
+                    run.AssertTops<GameScreen>();
                 }
                 finally
                 {
@@ -139,10 +124,10 @@ namespace MultiTaskWindows1.Tests
                 try
                 {
                     StartSuperFliers(run, timerMode: true);
-                    StepUntil(run, () => Game1.Score > 1, 200);
+                    run.Until(() => Game1.Score > 1, 200);
                     // The two-minute countdown, cut short.
                     Game1.ModeTimer = 200;
-                    StepUntil(run, EndRoundShown, 120);
+                    run.Until(EndRoundShown, 120);
                     float score = Game1.Score;
                     Assert.Equal("FINAL SCORE: " + (int)score, Field(typeof(Game1), "m_scoreString"));
                     run.Step(20);
@@ -150,9 +135,9 @@ namespace MultiTaskWindows1.Tests
 
                     // X while a trial, with nobody signed in: an error on each half.
                     run.Hold("space");
-                    AssertTops<GenericErrScreen>(run);
+                    run.AssertTops<GenericErrScreen>();
                     run.Hold("Return");
-                    AssertTops<Superguy>(run);
+                    run.AssertTops<Superguy>();
                     Assert.True(EndRoundShown());
 
                     // B with a gamer who may message: the score is shared.
@@ -166,7 +151,7 @@ namespace MultiTaskWindows1.Tests
                     Assert.Contains("in Timer Mode", console.ToString());
 
                     run.Hold("Return");
-                    AssertTops<GameScreen>(run);
+                    run.AssertTops<GameScreen>();
                     Assert.False(EndRoundShown());
                     Assert.Equal(0, Game1.Score);
                 }
@@ -214,7 +199,7 @@ namespace MultiTaskWindows1.Tests
                 Assert.Equal("musicartist/bringemout", MediaPlayer.Queue.ActiveSong.Name);
                 Assert.Equal(MediaState.Playing, MediaPlayer.State);
                 // Each placeholder track is 3 s long.
-                StepUntil(run, () => MediaPlayer.Queue.ActiveSong.Name != "musicartist/bringemout", 400);
+                run.Until(() => MediaPlayer.Queue.ActiveSong.Name != "musicartist/bringemout", 400);
                 Assert.Equal("musicartist/chrushedout", MediaPlayer.Queue.ActiveSong.Name);
                 Assert.Equal(MediaState.Playing, MediaPlayer.State);
             }
@@ -226,22 +211,22 @@ namespace MultiTaskWindows1.Tests
             using (GameRunner run = new GameRunner())
             {
                 StartSuperFliers(run);
-                StepUntil(run, () => Game1.Score > 0.5f, 200);
+                run.Until(() => Game1.Score > 0.5f, 200);
                 run.Hold("Escape");
                 float score = Game1.Score;
                 run.Hold("s");
                 run.Hold("Return"); // Purchase, with nobody signed in
 
-                AssertTops<GenericErrScreen>(run);
+                run.AssertTops<GenericErrScreen>();
                 Assert.Contains("purchas", (string)Field(typeof(GenericErrScreen), "m_message", run.Top(true)));
                 Assert.Contains("purchas", (string)Field(typeof(GenericErrScreen), "m_message", run.Top(false)));
                 run.Hold("Return");
-                AssertTops<PauseScreen>(run);
+                run.AssertTops<PauseScreen>();
                 Assert.Equal(score, Game1.Score);
 
                 run.Hold("w");
                 run.Hold("Return"); // Unpause
-                AssertTops<Superguy>(run);
+                run.AssertTops<Superguy>();
                 Assert.True(Game1.Score >= score, "score lost: " + Game1.Score + " < " + score);
             }
         }

@@ -10,14 +10,11 @@ namespace MultiTaskWindows1.Tests
         {
             using (GameRunner run = new GameRunner())
             {
-                Assert.IsType<SplashScreen>(run.Top(true));
-                Assert.IsType<SplashScreen>(run.Top(false));
+                run.AssertTops<SplashScreen>();
                 run.Step(320);
-                Assert.IsType<PressStartScreen>(run.Top(true));
-                Assert.IsType<PressStartScreen>(run.Top(false));
+                run.AssertTops<PressStartScreen>();
                 run.Hold("Escape");
-                Assert.IsType<GameScreen>(run.Top(true));
-                Assert.IsType<GameScreen>(run.Top(false));
+                run.AssertTops<GameScreen>();
             }
         }
     }
