@@ -14,16 +14,12 @@ namespace Renderer
     {
         private static readonly Vector2 SCREEN_DIM = new Vector2(480, 640);
 
-        private static GraphicsDevice m_device;
-        private static GraphicsDeviceManager m_graphics;
         private static SpriteBatch m_batch;
         private static ContentManager m_content;
         private static Random m_rand = new Random();
 
         public static void SetGraphicsDevice(GraphicsDevice device, GraphicsDeviceManager graphics, SpriteBatch batch, ContentManager content)
         {
-            m_device = device;
-            m_graphics = graphics;
             m_batch = batch;
             m_content = content;
             fonts.Reset();

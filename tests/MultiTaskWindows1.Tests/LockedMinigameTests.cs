@@ -66,104 +66,77 @@ namespace MultiTaskWindows1.Tests
         [Fact]
         public void BodyMatch_CursorChangesFeetToMatch_Scores5AndTopsUpBar_EmptyBarEndsRound()
         {
-            Guide.IsTrialMode = false;
-            try
+            OnTheGridWithTheTrialOff(run =>
             {
-                using (GameRunner run = new GameRunner())
-                {
-                    ToGrid(run);
-                    Press(run, LeftMatch);
-                    Press(run, RightTargets);
-                    Begin(run, lives: true, practice: false);
+                Press(run, LeftMatch);
+                Press(run, RightTargets);
+                Begin(run, lives: true, practice: false);
 
-                    Match m = Playing<Match>(true);
-                    // The twin differs from the player's figure only in its feet.
-                    SetTwin(m, feetAhead: 1);
-                    Set(m, "m_iTimer", 5000);
-                    Press(run, "s", "s");
-                    Assert.Equal(2, Get<int>(m, "m_iSelIndex"));
-                    Press(run, "space");
-                    Assert.Equal("Score: 5", Get<string>(m, "m_scoreString"));
-                    Assert.True(Get<int>(m, "m_iTimer") > 15000, "a match should top up the time bar");
+                Match m = Playing<Match>(true);
+                // The twin differs from the player's figure only in its feet.
+                SetTwin(m, feetAhead: 1);
+                Set(m, "m_iTimer", 5000);
+                Press(run, "s", "s");
+                Assert.Equal(2, Get<int>(m, "m_iSelIndex"));
+                Press(run, "space");
+                Assert.Equal("Score: 5", Get<string>(m, "m_scoreString"));
+                Assert.True(Get<int>(m, "m_iTimer") > 15000, "a match should top up the time bar");
 
-                    Set(m, "m_iTimer", 100);
-                    Assert.True(Until(run, EndRound, 30), "an empty time bar should end the round");
-                }
-            }
-            finally
-            {
-                Guide.IsTrialMode = true;
-            }
+                Set(m, "m_iTimer", 100);
+                Assert.True(Until(run, EndRound, 30), "an empty time bar should end the round");
+            });
         }
 
         [Fact]
         public void MonsterTargets_CrosshairCollectsTarget_RedTargetFlashesAndCostsLife()
         {
-            Guide.IsTrialMode = false;
-            try
+            OnTheGridWithTheTrialOff(run =>
             {
-                using (GameRunner run = new GameRunner())
-                {
-                    ToGrid(run);
-                    Press(run, LeftTargets);
-                    Press(run, RightFence);
-                    Begin(run, lives: true, practice: false);
+                Press(run, LeftTargets);
+                Press(run, RightFence);
+                Begin(run, lives: true, practice: false);
 
-                    Targets t = Playing<Targets>(true);
-                    TargetEnemy e = Spawn(run, t);
-                    Pin(e, Get<RenderSprite>(t, "m_spr").Position + new Vector2(150, 0));
-                    float score = Get<float>(t, "m_fScore");
-                    Key("keydown", "d");
-                    bool collected = Until(run, () => !Enemies(t).Contains(e), 60);
-                    Key("keyup", "d");
-                    Assert.True(collected, "the crosshair moved over the target should collect it");
-                    Assert.Equal(score + 1, Get<float>(t, "m_fScore"));
+                Targets t = Playing<Targets>(true);
+                TargetEnemy e = Spawn(run, t);
+                Pin(e, Get<RenderSprite>(t, "m_spr").Position + new Vector2(150, 0));
+                float score = Get<float>(t, "m_fScore");
+                Key("keydown", "d");
+                bool collected = Until(run, () => !Enemies(t).Contains(e), 60);
+                Key("keyup", "d");
+                Assert.True(collected, "the crosshair moved over the target should collect it");
+                Assert.Equal(score + 1, Get<float>(t, "m_fScore"));
 
-                    TargetEnemy red = Spawn(run, t);
-                    Pin(red, new Vector2(80, 560));
-                    Set(red, "m_transformTimer", 0);
-                    Assert.True(Until(run, () => !Enemies(t).Contains(red), 120), "a fully red target should strike");
-                    Assert.True(Get<RenderSprite>(t, "m_damage").Alpha > 0, "the strike flashes the screen");
-                    Assert.Equal(2, Lives(t));
-                }
-            }
-            finally
-            {
-                Guide.IsTrialMode = true;
-            }
+                TargetEnemy red = Spawn(run, t);
+                Pin(red, new Vector2(80, 560));
+                Set(red, "m_transformTimer", 0);
+                Assert.True(Until(run, () => !Enemies(t).Contains(red), 120), "a fully red target should strike");
+                Assert.True(Get<RenderSprite>(t, "m_damage").Alpha > 0, "the strike flashes the screen");
+                Assert.Equal(2, Lives(t));
+            });
         }
 
         [Fact]
         public void BeamFence_StickMovesCat_TouchingBeamCostsLifeAndRecentres()
         {
-            Guide.IsTrialMode = false;
-            try
+            OnTheGridWithTheTrialOff(run =>
             {
-                using (GameRunner run = new GameRunner())
-                {
-                    ToGrid(run);
-                    Press(run, LeftFence);
-                    Press(run, RightFlier);
-                    Begin(run, lives: true, practice: false);
+                Press(run, LeftFence);
+                Press(run, RightFlier);
+                Begin(run, lives: true, practice: false);
 
-                    Fence fe = Playing<Fence>(true);
-                    float x0 = Cat(fe).X;
-                    Key("keydown", "d");
-                    run.Step(5);
-                    float x1 = Cat(fe).X;
-                    bool hit = Until(run, () => Lives(fe) < 3, 90);
-                    Key("keyup", "d");
-                    Assert.True(x1 > x0 + 20, "the stick should move the cat: " + x0 + " -> " + x1);
-                    Assert.True(hit, "walking into the beam should cost a life");
-                    Assert.Equal(2, Lives(fe));
-                    Rectangle pen = Get<Rectangle>(fe, "m_rect");
-                    Assert.Equal(new Vector2(pen.Center.X, pen.Center.Y), Cat(fe));
-                }
-            }
-            finally
-            {
-                Guide.IsTrialMode = true;
-            }
+                Fence fe = Playing<Fence>(true);
+                float x0 = Cat(fe).X;
+                Key("keydown", "d");
+                run.Step(5);
+                float x1 = Cat(fe).X;
+                bool hit = Until(run, () => Lives(fe) < 3, 90);
+                Key("keyup", "d");
+                Assert.True(x1 > x0 + 20, "the stick should move the cat: " + x0 + " -> " + x1);
+                Assert.True(hit, "walking into the beam should cost a life");
+                Assert.Equal(2, Lives(fe));
+                Rectangle pen = Get<Rectangle>(fe, "m_rect");
+                Assert.Equal(new Vector2(pen.Center.X, pen.Center.Y), Cat(fe));
+            });
         }
 
         /// <summary>
@@ -175,50 +148,41 @@ namespace MultiTaskWindows1.Tests
         [Fact]
         public void FlierAndMatch_TimerCrashCosts10_BarStill_CountdownEnds_ThenPracticeFree()
         {
-            Guide.IsTrialMode = false;
-            try
+            OnTheGridWithTheTrialOff(run =>
             {
-                using (GameRunner run = new GameRunner())
-                {
-                    ToGrid(run);
-                    Press(run, LeftFlier);
-                    Press(run, RightMatch);
-                    Begin(run, lives: false, practice: false);
+                Press(run, LeftFlier);
+                Press(run, RightMatch);
+                Begin(run, lives: false, practice: false);
 
-                    Flier f = Playing<Flier>(true);
-                    Match m = Playing<Match>(false);
-                    int bar = Get<int>(m, "m_iTimer");
-                    Set(f, "m_fScore", 20f);
-                    Game1.Score += 20;
-                    float before = 0;
-                    Assert.True(Until(run, () => { bool dead = Get<bool>(f, "m_bDead"); if (!dead) before = Get<float>(f, "m_fScore"); return dead; }, 300));
-                    Assert.InRange(before - Get<float>(f, "m_fScore"), 9f, 10f);
-                    Assert.Equal(3, Lives(f));
-                    Assert.Equal(bar, Get<int>(m, "m_iTimer"));
-                    Game1.ModeTimer = 1;
-                    Assert.True(Until(run, EndRound, 10), "the countdown's end should end the round");
-                    Assert.Equal(0, Lives(f));
-                    Assert.True(Get<int>(m, "m_iTimer") < 0);
+                Flier f = Playing<Flier>(true);
+                Match m = Playing<Match>(false);
+                int bar = Get<int>(m, "m_iTimer");
+                Set(f, "m_fScore", 20f);
+                Game1.Score += 20;
+                float before = 0;
+                Assert.True(Until(run, () => { bool dead = Get<bool>(f, "m_bDead"); if (!dead) before = Get<float>(f, "m_fScore"); return dead; }, 300));
+                Assert.InRange(before - Get<float>(f, "m_fScore"), 9f, 10f);
+                Assert.Equal(3, Lives(f));
+                Assert.Equal(bar, Get<int>(m, "m_iTimer"));
+                Game1.ModeTimer = 1;
+                Assert.True(Until(run, EndRound, 10), "the countdown's end should end the round");
+                Assert.Equal(0, Lives(f));
+                Assert.True(Get<int>(m, "m_iTimer") < 0);
 
-                    NextRound(run);
-                    Begin(run, lives: true, practice: true);
-                    Assert.True(Game1.PreTimer > 0);
-                    Flier fp = Playing<Flier>(true);
-                    Match mp = Playing<Match>(false);
-                    Assert.True(Until(run, () => Get<bool>(fp, "m_bDead"), 300), "unheld, the pea falls out");
-                    Assert.Equal(3, Lives(fp));
-                    Assert.Equal(0f, Get<float>(fp, "m_fScore"));
-                    SetTwin(mp, headAhead: 1);
-                    Set(mp, "m_iTimer", 5000);
-                    Press(run, "Return");
-                    Assert.Equal(20000, Get<int>(mp, "m_iTimer"));
-                    Assert.Equal("Practice Mode", Get<string>(mp, "m_scoreString"));
-                }
-            }
-            finally
-            {
-                Guide.IsTrialMode = true;
-            }
+                NextRound(run);
+                Begin(run, lives: true, practice: true);
+                Assert.True(Game1.PreTimer > 0);
+                Flier fp = Playing<Flier>(true);
+                Match mp = Playing<Match>(false);
+                Assert.True(Until(run, () => Get<bool>(fp, "m_bDead"), 300), "unheld, the pea falls out");
+                Assert.Equal(3, Lives(fp));
+                Assert.Equal(0f, Get<float>(fp, "m_fScore"));
+                SetTwin(mp, headAhead: 1);
+                Set(mp, "m_iTimer", 5000);
+                Press(run, "Return");
+                Assert.Equal(20000, Get<int>(mp, "m_iTimer"));
+                Assert.Equal("Practice Mode", Get<string>(mp, "m_scoreString"));
+            });
         }
 
         /// <summary>
@@ -229,42 +193,56 @@ namespace MultiTaskWindows1.Tests
         [Fact]
         public void TargetsAndFence_TimerHitCosts10_CountdownEnds_ThenPracticeFree()
         {
+            OnTheGridWithTheTrialOff(run =>
+            {
+                Press(run, LeftTargets);
+                Press(run, RightFence);
+                Begin(run, lives: false, practice: false);
+
+                Targets t = Playing<Targets>(true);
+                Fence f = Playing<Fence>(false);
+                Set(t, "m_fScore", 20f);
+                Set(f, "m_fScore", 20f);
+                Game1.Score += 40;
+                Assert.True(FenceHit(run, f, out float fenceLoss), "walking right should touch the beam");
+                Assert.InRange(fenceLoss, 9f, 10f);
+                Assert.Equal(3, Lives(f));
+                Assert.True(RedStrike(run, t, out float targetLoss), "a fully red target should strike");
+                Assert.InRange(targetLoss, 9f, 10f);
+                Assert.Equal(3, Lives(t));
+                Game1.ModeTimer = 1;
+                Assert.True(Until(run, EndRound, 10), "the countdown's end should end the round");
+                Assert.Equal(0, Lives(t));
+                Assert.Equal(0, Lives(f));
+
+                NextRound(run);
+                Begin(run, lives: true, practice: true);
+                Targets tp = Playing<Targets>(true);
+                Fence fp = Playing<Fence>(false);
+                Assert.True(FenceHit(run, fp, out _));
+                Assert.Equal(3, Lives(fp));
+                Assert.Equal("Practice Mode", Get<string>(fp, "m_scoreString"));
+                Assert.True(RedStrike(run, tp, out _));
+                Assert.Equal(3, Lives(tp));
+                Assert.Equal("Practice Mode", Get<string>(tp, "m_scoreString"));
+            });
+        }
+
+        // ---- driving the game ----
+
+        /// <summary>
+        /// A new game taken to the grid with the trial turned off by the test's own call, which
+        /// is put back afterwards.
+        /// </summary>
+        static void OnTheGridWithTheTrialOff(Action<GameRunner> play)
+        {
             Guide.IsTrialMode = false;
             try
             {
                 using (GameRunner run = new GameRunner())
                 {
                     ToGrid(run);
-                    Press(run, LeftTargets);
-                    Press(run, RightFence);
-                    Begin(run, lives: false, practice: false);
-
-                    Targets t = Playing<Targets>(true);
-                    Fence f = Playing<Fence>(false);
-                    Set(t, "m_fScore", 20f);
-                    Set(f, "m_fScore", 20f);
-                    Game1.Score += 40;
-                    Assert.True(FenceHit(run, f, out float fenceLoss), "walking right should touch the beam");
-                    Assert.InRange(fenceLoss, 9f, 10f);
-                    Assert.Equal(3, Lives(f));
-                    Assert.True(RedStrike(run, t, out float targetLoss), "a fully red target should strike");
-                    Assert.InRange(targetLoss, 9f, 10f);
-                    Assert.Equal(3, Lives(t));
-                    Game1.ModeTimer = 1;
-                    Assert.True(Until(run, EndRound, 10), "the countdown's end should end the round");
-                    Assert.Equal(0, Lives(t));
-                    Assert.Equal(0, Lives(f));
-
-                    NextRound(run);
-                    Begin(run, lives: true, practice: true);
-                    Targets tp = Playing<Targets>(true);
-                    Fence fp = Playing<Fence>(false);
-                    Assert.True(FenceHit(run, fp, out _));
-                    Assert.Equal(3, Lives(fp));
-                    Assert.Equal("Practice Mode", Get<string>(fp, "m_scoreString"));
-                    Assert.True(RedStrike(run, tp, out _));
-                    Assert.Equal(3, Lives(tp));
-                    Assert.Equal("Practice Mode", Get<string>(tp, "m_scoreString"));
+                    play(run);
                 }
             }
             finally
@@ -272,8 +250,6 @@ namespace MultiTaskWindows1.Tests
                 Guide.IsTrialMode = true;
             }
         }
-
-        // ---- driving the game ----
 
         static void ToGrid(GameRunner run)
         {
