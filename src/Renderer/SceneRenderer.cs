@@ -67,7 +67,7 @@ namespace Renderer
         /// </summary>
         public static float GetRand(float min, float max)
         {
-            return min + (float)m_rand.NextDouble() * (max - min);
+            return min + m_rand.NextSingle() * (max - min);
         }
 
         public static void DrawString(SpriteFontBase font, string text, Vector2 topLeft, Color color, float depth)
