@@ -67,7 +67,8 @@ namespace Renderer
         /// </summary>
         public static float GetRand(float min, float max)
         {
-            return min + m_rand.NextSingle() * (max - min);
+            float value = min + m_rand.NextSingle() * (max - min);
+            return value < max ? value : min;
         }
 
         public static void DrawString(SpriteFontBase font, string text, Vector2 topLeft, Color color, float depth)
