@@ -221,6 +221,10 @@ namespace MultiTaskWindows1.Tests
 
                 Jumper j = Assert.IsType<Jumper>(EndPractice(run));
                 run.Until(() => Grounded(j), 120);
+                // The runner's roof is stretched 600 further ahead, so the jump can't land in a gap.
+                List<RenderSprite> roofs = (List<RenderSprite>)Get(j, "m_buildings");
+                foreach (RenderSprite roof in roofs) roof.Position += new Vector2(roof == roofs[0] ? 0 : 600, 0);
+                roofs[0].SurfaceScale += new Vector2(1200, 0);
                 float roofY = Runner(j).Y;
                 run.Hold("space");
                 Assert.True(Runner(j).Y < roofY - 30, "no jump");
