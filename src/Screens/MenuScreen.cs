@@ -138,7 +138,7 @@ namespace Screens
 			List<RenderSprite> gals = new List<RenderSprite>();
 			Game1.FillGals(gals);
 
-			if (GameControls.IsLeft ()) {
+			if (GameControls.IsLeft () || m_sprSide1 == null) {
 				m_sprSide1 = gals[(int)SceneRenderer.GetRand(0, gals.Count)];
 			// Removed so the second pick cannot be the same sprite.
 			gals.Remove(m_sprSide1);
@@ -325,7 +325,7 @@ static bool first = true;
 			// Change selection when tapped
 			for (int i = 0; i < m_text.Count; i++) {
 				Vector2 posRectangle = m_bg.Position - new Vector2(SceneRenderer.GetStringWidth(fonts.BlueChanga24, m_text[i]) / 2, 30)
-					 - new Vector2(0,  -i * 50 + 100);
+					 - new Vector2(0,  -i * 40 + 200 + 22);
 				Vector2 sizeRectangle = new Vector2(SceneRenderer.GetStringWidth(fonts.BlueChanga24, m_text[i]), 40);
 
 				// TappedRect is given the rectangle's centre, so half the size is added to the

@@ -116,6 +116,18 @@ namespace MultiTaskWindows1.Tests
                 run.Hold("Return");
                 run.Step(10);
                 run.AssertTops<GameScreen>();
+
+                // The error again; one Enter dismisses it on the left and cancels on the right,
+                // so Start opens the menu on the right half alone, before any left menu.
+                run.Hold("a"); run.Hold("s"); run.Hold("space");
+                run.Hold("Return");
+                run.Hold("s");
+                run.Hold("Return");
+                Assert.IsType<UpsellScreen>(run.Top(true));
+                Assert.IsType<GameScreen>(run.Top(false));
+                typeof(MenuScreen).GetField("m_sprSide1", ANY).SetValue(null, null); // no menu opened yet
+                run.Hold("Escape");
+                Assert.IsType<MenuScreen>(run.Top(false));
             }
         }
 
