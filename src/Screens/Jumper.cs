@@ -464,6 +464,7 @@ namespace Screens
                         m_clouds[i].Alpha = SceneRenderer.GetRand(0.1f, 0.4f);
                         m_cloudSpeeds[i] = SceneRenderer.GetRand(100, 400);
                         m_clouds[i].WidthScale = SceneRenderer.GetRand(40, 500);
+                        m_clouds[i].BlendAdditive = true;
                     }
                 }
             }
@@ -485,7 +486,8 @@ namespace Screens
                 {
                     // if above quarter way down: stay above it.
                     if (m_buildings[i].Position.Y - m_buildings[i].SurfaceScale.Y / 2 - m_spr.Position.Y > m_vScale.Y / 2 - 10 ||
-                        (m_spr.Position.X + m_vScale.X / 2 > 20 + m_buildings[i].Position.X - m_buildings[i].SurfaceScale.X / 2 &&
+                        (m_buildings[i].Position.Y - m_buildings[i].SurfaceScale.Y / 2 - (m_spr.Position.Y - SECONDARYSCALER * gameTime.FractionOfSecond * m_vVel.Y) >= m_vScale.Y / 2 &&
+                        m_spr.Position.X + m_vScale.X / 2 > 20 + m_buildings[i].Position.X - m_buildings[i].SurfaceScale.X / 2 &&
                         m_spr.Position.X - m_vScale.X / 2 < -20 + m_buildings[i].Position.X + m_buildings[i].SurfaceScale.X / 2))
                     {
                         m_bOnGround = true;

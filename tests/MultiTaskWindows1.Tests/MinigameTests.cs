@@ -256,6 +256,19 @@ namespace MultiTaskWindows1.Tests
                 float before = Fall(run, j);
                 Assert.Equal(before - 10, Score(j), 3);
                 Assert.Equal(3, Lives(j));
+
+                // Hard at score 200, roofs move 30 a frame: the next roof's edge passes 20 inside
+                // the runner's while the runner is deep in the gap, and the runner still falls.
+                Game1.DifficultyMode = 10;
+                SetScore(j, 200);
+                List<RenderSprite> roofs = (List<RenderSprite>)Get(j, "m_buildings");
+                for (int i = 0; i < roofs.Count; i++) roofs[i].Position = new Vector2(86 + roofs[i].SurfaceScale.X / 2 + 2000 * i, 640 - roofs[i].SurfaceScale.Y / 2);
+                ((AnimatedRenderSprite)Get(j, "m_spr")).Position = new Vector2(Runner(j).X, 600);
+                foreach (string f in new[] { "m_bOnGround", "m_bFail" }) Set(j, f, false);
+                Set(j, "m_iBlinkTimer", 0);
+                Set(j, "m_vVel", Vector2.Zero);
+                run.Step();
+                Assert.True((bool)Get(j, "m_bFail"), "pulled up out of the gap");
             }
         }
 
