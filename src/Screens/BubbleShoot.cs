@@ -124,7 +124,7 @@ namespace Screens
 				m_vAngle = new Vector2();
 			}
 
-			if (GameControls.PressActivate() && m_vAngle.Length() > 0.3f) {
+			if (GameControls.PressActivate() && m_vAngle.Length() > 0.3f && !m_bLaunching) {
 				Launch();
 			}
 

@@ -25,7 +25,7 @@ namespace Screens
         float m_fOthersAlpha;
         RenderSprite m_bg, m_top;
         List<RenderSprite> m_modes;
-        private static bool m_bActivated;
+        private bool m_bActivated;
         Vector3 m_startColor;
 
         RenderSprite m_selectionMethod, m_clickMethod;
