@@ -27,7 +27,7 @@ namespace MultiTaskWindows1 {
         static List<Screen> m_stkScreens1;
         static List<Screen> m_stkScreens2;
 
-        static List<int> Last60FramesDrawTimer;
+        static List<int> Last20FramesDrawTimer;
         static int avgDrawRate;
 
         static bool m_bExit;
@@ -82,7 +82,7 @@ namespace MultiTaskWindows1 {
             m_stkScreens2 = new List<Screen>();
             m_bExit = false;
 
-            Last60FramesDrawTimer = new List<int>();
+            Last20FramesDrawTimer = new List<int>();
             avgDrawRate = 0;
             m_fScore = 0;
             m_iDifficultyMode = 5;
@@ -161,7 +161,7 @@ namespace MultiTaskWindows1 {
             m_shareScore = SpriteManager.GetSprite("images/gameOverText", new Rectangle(0, 181, 190, 36), new Vector2(80, 370), 1000000);
             m_purchase = SpriteManager.GetSprite("images/gameOverText", new Rectangle(0, 218, 174, 37), new Vector2(400, 420), 1000000);
             m_scoreString = "";
-            m_fade = SpriteManager.GetSprite("images/whitesquare", SceneRenderer.GetScreenDim() / 2.0f, 10000);
+            m_fade = SpriteManager.GetSprite("images/whitesquare", SceneRenderer.GetScreenDim() / 2.0f, DepthConsts.FADE_DEPTH);
             m_fade.SurfaceScale = SceneRenderer.GetScreenDim();
             m_fade.Color = Color.Black;
 
@@ -410,8 +410,8 @@ namespace MultiTaskWindows1 {
         /// 0.125 per 120; 600 gives 2.125.
         /// </summary>
         public float CalcSpeedMod() {
-            float diff = (float)Difficulty;
-            float speed = (float)((Math.Max(120.0f, diff) / 120.0f - 1) * 0.5f + 1.0f);
+            float diff = Difficulty;
+            float speed = (Math.Max(120.0f, diff) / 120.0f - 1) * 0.5f + 1.0f;
             if ( diff > 240 ) {
                 speed -= (diff - 240) / 120.0f * 0.25f;
             }            
@@ -488,16 +488,16 @@ namespace MultiTaskWindows1 {
         /// at the division, since a value is always added first.
         /// </summary>
         private void UpdateTimerInfo(GameTime gameTime) {
-            while (Last60FramesDrawTimer.Count >= 20) {
-                Last60FramesDrawTimer.RemoveAt(0);
+            while (Last20FramesDrawTimer.Count >= 20) {
+                Last20FramesDrawTimer.RemoveAt(0);
             }
-            Last60FramesDrawTimer.Add(gameTime.ElapsedGameTime.Milliseconds);
+            Last20FramesDrawTimer.Add(gameTime.ElapsedGameTime.Milliseconds);
 
             avgDrawRate = 0;
-            foreach (int time in Last60FramesDrawTimer) {
+            foreach (int time in Last20FramesDrawTimer) {
                 avgDrawRate += time;
             }
-            avgDrawRate /= Last60FramesDrawTimer.Count();
+            avgDrawRate /= Last20FramesDrawTimer.Count();
         }
 
         /// <summary>
@@ -731,7 +731,7 @@ namespace MultiTaskWindows1 {
                 // Spread evenly: with 4 sprites the rotations are 0, -pi/2, -pi and -3pi/2.
                 m_femmeSpritesLeft[i].Rotation = -MathHelper.TwoPi * i / iNumFemmes;
                 m_femmeSpritesRight[i].Rotation = -MathHelper.TwoPi * i / iNumFemmes;
-                m_FemmePositions.Add(GetPerimeterPos(((float)i) / ((float)iNumFemmes), perimeterRect));
+                m_FemmePositions.Add(GetPerimeterPos((float)i / iNumFemmes, perimeterRect));
                 // Divisor for the sway in DrawFinalScore, random 300 to 2000 ms.
                 m_FemmeRotTimer.Add((int)SceneRenderer.GetRand(300, 2000));
             }
