@@ -13,7 +13,7 @@ using Xunit;
 namespace MultiTaskWindows1.Tests
 {
     /// <summary>
-    /// The rules the round jobs rest on: difficulty and speed, score milestones, the screen
+    /// The rules the rounds rest on: difficulty and speed, score milestones, the screen
     /// stacks, and the Renderer library.
     /// </summary>
     public class EngineTests

@@ -13,7 +13,7 @@ using Xunit;
 namespace MultiTaskWindows1.Tests
 {
     /// <summary>
-    /// Jobs 12-15, the four minigames behind the trial lock (grid slots 5-8). Each test unlocks
+    /// The four minigames behind the trial lock (grid slots 5-8). Each test unlocks
     /// them by its own call on the Live stand-in and picks them from the grid as a player does.
     /// Left half: W A S D and space; right half: arrows and Return.
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace MultiTaskWindows1.Tests
 {
     /// <summary>
-    /// Jobs 2-7: Press Start, the select grid, the trial upsell, Lives/Timer, the settings menu
+    /// Press Start, the select grid, the trial upsell, Lives/Timer, the settings menu
     /// and the instruction screen, driven with keys as a player drives them.
     /// </summary>
     public class MenuTests

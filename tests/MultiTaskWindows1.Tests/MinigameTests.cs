@@ -10,7 +10,7 @@ using Xunit;
 namespace MultiTaskWindows1.Tests
 {
     /// <summary>
-    /// Jobs 8-11: Fruit Catch, Roof Jump, Spin Shooter, Super Flier. Each round is reached as a
+    /// Fruit Catch, Roof Jump, Spin Shooter, Super Flier. Each round is reached as a
     /// player reaches it: splash, Start, a tile on each half, Ready. The game under test is on the
     /// left half (W A S D, Space); the right half plays Fruit Catch or Spin Shooter with its
     /// spawns held back so it cannot end the round or change the score.

@@ -14,7 +14,7 @@ using Xunit;
 namespace MultiTaskWindows1.Tests
 {
     /// <summary>
-    /// Jobs 16-20, played through a real Game1: pause, round end, score feedback, music and the
+    /// Played through a real Game1: pause, round end, score feedback, music and the
     /// error screen.
     /// </summary>
     public class RoundTests
