@@ -61,7 +61,7 @@ namespace Screens
 			// The nearest row to the vector
 			int yf = (int)Math.Round(v.Y / DIST_VERT);
 
-			float xf = (float)BUBBLE_WIDTH * (float)Math.Round(v.X / BUBBLE_WIDTH);
+			float xf = BUBBLE_WIDTH * (float)Math.Round(v.X / BUBBLE_WIDTH);
 
 			// Odd rows are offset by half a bubble, toward the side of the column the point lies
 			// on. For example, (130, 60) falls in row 1 and column x 120, is shifted to 150, and
@@ -74,8 +74,7 @@ namespace Screens
 				}
 			}
 
-			Vector2 ret = new Vector2(xf, DIST_VERT * yf);
-			return ret;
+			return new Vector2(xf, DIST_VERT * yf);
 		}
 
 		void Launch()

@@ -67,7 +67,7 @@ namespace Screens
 
             Color col = Color.White;
             // Text alpha tracks the background, so the text fades with it.
-            col.A = (byte)((float)(255) * m_bg.Alpha);
+            col.A = (byte)(255 * m_bg.Alpha);
 
             float top = 400f;
 

@@ -33,9 +33,9 @@ namespace Screens
                 // the first segment rather than clamping.
                 if (m_inputNumbers[i] > input)
                 {
-                    float valDif = m_inputNumbers[i] - m_inputNumbers[i - 1];
+                    float keyDif = m_inputNumbers[i] - m_inputNumbers[i - 1];
                     float thisBasedOnPrevDif = (input - m_inputNumbers[i - 1]);
-                    float percDif = thisBasedOnPrevDif / valDif;
+                    float percDif = thisBasedOnPrevDif / keyDif;
                     return m_translatedNums[i - 1] * (1 - percDif) + m_translatedNums[i] * percDif;
                 }
             }

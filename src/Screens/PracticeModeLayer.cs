@@ -9,7 +9,7 @@ namespace Screens
     {
         private int m_iLastTime;
         private string endsin;
-        private string s;
+        private string m_sCountdown;
 
         public PracticeModeLayer()
             : base(true, true, true)
@@ -19,7 +19,7 @@ namespace Screens
             // gives 2 and shows "Ends in 3".
             m_iLastTime = Game1.PreTimer / 1000;
             endsin = "Ends in ";
-            s = endsin+(m_iLastTime + 1);
+            m_sCountdown = endsin+(m_iLastTime + 1);
             
         }
 
@@ -30,7 +30,7 @@ namespace Screens
             {
                 c = Color.Red;
             }
-            SceneRenderer.DrawString(fonts.courierNewLarge, s, new Vector2(200, 70), c, 100);
+            SceneRenderer.DrawString(fonts.courierNewLarge, m_sCountdown, new Vector2(200, 70), c, 100);
         }
 
         public override void Update(TimeTracker gameTime)
@@ -39,7 +39,7 @@ namespace Screens
             if (Game1.PreTimer / 1000 != m_iLastTime)
             {
                 m_iLastTime = Game1.PreTimer / 1000;
-                s = endsin + (m_iLastTime + 1);
+                m_sCountdown = endsin + (m_iLastTime + 1);
             }
             if (Game1.PreTimer <= 0)
             {

@@ -9,7 +9,7 @@ namespace Screens
     {
         private int m_iLastTime;
         private string endsin;
-        private string s;
+        private string m_sCountdown;
 
         public TimedModeLayer()
             : base(true, true, true)
@@ -17,7 +17,7 @@ namespace Screens
             // Same countdown as the practice layer, driven by ModeTimer (milliseconds) instead.
             m_iLastTime = Game1.ModeTimer / 1000;
             endsin = "Ends in ";
-            s = endsin + (m_iLastTime + 1);
+            m_sCountdown = endsin + (m_iLastTime + 1);
 
         }
 
@@ -28,7 +28,7 @@ namespace Screens
             {
                 c = Color.Red;
             }
-            SceneRenderer.DrawString(fonts.courierNewLarge, s, new Vector2(200, 70), c, 100);
+            SceneRenderer.DrawString(fonts.courierNewLarge, m_sCountdown, new Vector2(200, 70), c, 100);
         }
 
         public override void Update(TimeTracker gameTime)
@@ -36,7 +36,7 @@ namespace Screens
             if (Game1.ModeTimer / 1000 != m_iLastTime)
             {
                 m_iLastTime = Game1.ModeTimer / 1000;
-                s = endsin + (m_iLastTime + 1);
+                m_sCountdown = endsin + (m_iLastTime + 1);
             }
             if (Game1.ModeTimer <= 0)
             {
