@@ -60,8 +60,8 @@ namespace Screens
                    SceneRenderer.GetScreenDim();
         }
 
-        // Gets current game speed for the difficulty level
-        private void GetMoveSpeed(float difficulty)
+        // Sets the current game speed for the difficulty level
+        private void UpdateMoveSpeed(float difficulty)
         {
             m_fSpeed = m_GameSpeeds.GetVal(difficulty);
         }
@@ -152,7 +152,7 @@ namespace Screens
             m_pos = new Vector2(m_rect.X, m_rect.Y);
 
             // Initial action
-            GetMoveSpeed(Game1.Difficulty);
+            UpdateMoveSpeed(Game1.Difficulty);
             GenerateVel();
             // The first direction change comes after one second no matter the speed.
             m_iTimer = 1000;
@@ -273,7 +273,7 @@ namespace Screens
             }
 
             // Generate speed change
-            GetMoveSpeed(Game1.Difficulty);
+            UpdateMoveSpeed(Game1.Difficulty);
 
             // Generate random movement direction
             m_iTimer -= gameTime.ElapsedMilli;
@@ -449,11 +449,9 @@ namespace Screens
                 // pushed stick keeps the current facing.
                 if (dir.Length() > .3f)
                 {
-                    Vector2 trimV = dir;
-                    trimV.Normalize();
                     // This remaps stick length from [0.3, 1] to [0, 1] before the dominant axis is
                     // chosen.
-                    dir -= trimV * .3f;
+                    dir -= unitDir * .3f;
                     dir /= .7f;
                     if (Math.Abs(dir.X) > Math.Abs(dir.Y))
                     {

@@ -76,8 +76,7 @@ namespace Screens
             Rectangle ret = new Rectangle();
             ret.Width = TUNNEL_RECT_WIDTH;
             ret.X = m_blocks[m_blocks.Count - 1].X + DIST_SECT;
-            int height = (int)m_BlockHeights.GetVal(difficulty);
-            ret.Height = height;
+            ret.Height = (int)m_BlockHeights.GetVal(difficulty);
             float range = m_SkewRanges.GetVal(difficulty);
             ret.Y = m_blocks[m_blocks.Count-1].Center.Y + (int)SceneRenderer.GetRand(-range,range) - ret.Height/2;
             if (ret.Top < 0)
@@ -263,7 +262,7 @@ namespace Screens
             {
                 m_DeadSprite.Draw(gameTime);
                 // The craft shows for the first 50 ms of every 100 ms while blinking.
-                if (m_iBlinkTimer > 0 && m_iBlinkTimer % TUNNEL_RECT_WIDTH < 50)
+                if (m_iBlinkTimer > 0 && m_iBlinkTimer % 100 < 50)
                 {
                     m_spr.Draw(gameTime);
                     m_propellar.Draw(gameTime);
@@ -319,7 +318,7 @@ namespace Screens
                 ||ControlManager.PressedStart(ControlManager.ActiveMenuIndex))
             {
 
-                 PauseScreen pauser = new PauseScreen();
+                 new PauseScreen();
             }
           
         }
@@ -401,26 +400,26 @@ namespace Screens
                 // At game speed 1.0 this adds one point per second; at difficulty 0 it adds a
                 // quarter point.
                 AddScore(m_fGameSpeed*gameTime.FractionOfSecond);
-                Vector2 gravity;
-                // Thrust and gravity both use DOWN_SPEED. While the velocity still points against
-                // the input, four times more is added, so reversing runs at 3000 px/s² and
-                // continuing at 600 px/s².
+                Vector2 accel;
+                // Thrust (BOOST_SPEED) and gravity (DOWN_SPEED) are both 600. While the velocity
+                // still points against the input, four times more is added, so reversing runs at
+                // 3000 px/s² and continuing at 600 px/s².
                 if (m_bBoosting)
                 {
-                    gravity = new Vector2(0, -DOWN_SPEED * gameTime.FractionOfSecond);
-                    m_vVel += gravity;
+                    accel = new Vector2(0, -BOOST_SPEED * gameTime.FractionOfSecond);
+                    m_vVel += accel;
                     if (m_vVel.Y > 0)
                     {
-                        m_vVel += gravity*4;
+                        m_vVel += accel*4;
                     }
                 }
                 else
                 {
-                    gravity = new Vector2(0, DOWN_SPEED * gameTime.FractionOfSecond);
-                    m_vVel += gravity;
+                    accel = new Vector2(0, DOWN_SPEED * gameTime.FractionOfSecond);
+                    m_vVel += accel;
                     if (m_vVel.Y < 0)
                     {
-                        m_vVel += gravity*4;
+                        m_vVel += accel*4;
                     }
                 }
 
@@ -442,7 +441,7 @@ namespace Screens
                     m_fAnimTime -= (float)(Math.PI / 3.0f);
                 }
 
-                bool collision = false;
+                bool inTunnel = false;
                 // Each m_blocks entry is open tunnel space, not a wall. Its wall sprites are
                 // m_blockSurrounding[i*2], anchored at Bottom, and [i*2+1], anchored at Top, so
                 // that list must stay exactly twice as long. The section's X is copied back from
@@ -459,13 +458,12 @@ namespace Screens
                     // gap.
                     if (m_blocks[i].Contains((int)m_spr.Sprite.Position.X, (int)(m_spr.Sprite.Position.Y + 0.5f * m_spr.Sprite.SurfaceScale.Y)))
                     {
-                        collision = true;
+                        inTunnel = true;
                     }
 
                 }
-                // Here collision means the craft is still inside the tunnel, so touching no
-                // section is the crash.
-                if (!collision)
+                // Touching no section is the crash.
+                if (!inTunnel)
                 {
                     SoundManager.AddSoundToPlay(m_crash, 1.0f, 0.0f);
                     m_bDead = true;
@@ -481,7 +479,7 @@ namespace Screens
                     {
                         if (m_lives.Count > 1)
                         {
-                            GameControls.GenerateHurtParticle(); ;
+                            GameControls.GenerateHurtParticle();
                         }
                         if (Game1.PreTimer <= 0 && Game1.ModeTimer <= 0)
                         {
@@ -506,26 +504,25 @@ namespace Screens
                 // rising order.
                 if (m_blocks[0].Right < 0)
                 {
-                    Rectangle temp = m_blocks[0];
-                    RenderSprite tempSpr1 = m_blockSurrounding[0], tempSpr2 = m_blockSurrounding[1];
+                    RenderSprite bottomWall = m_blockSurrounding[0], topWall = m_blockSurrounding[1];
                     m_blocks.RemoveAt(0);
                     m_blockSurrounding.RemoveAt(0);
                     m_blockSurrounding.RemoveAt(0);
 
-                    temp = GetNextTunnelRect(Game1.Difficulty, m_blocks[m_blocks.Count - 1]);
+                    Rectangle nextRect = GetNextTunnelRect(Game1.Difficulty, m_blocks[m_blocks.Count - 1]);
 
 
 
-                    tempSpr1.Position = new Vector2(temp.X, temp.Bottom  );
-                    tempSpr2.Position = new Vector2(temp.X, temp.Top  );
-                    tempSpr1.Depth = m_blockSurrounding.Last().Depth + 0.001f;
-                    tempSpr2.Depth = m_blockSurrounding.Last().Depth + 0.001f;
+                    bottomWall.Position = new Vector2(nextRect.X, nextRect.Bottom  );
+                    topWall.Position = new Vector2(nextRect.X, nextRect.Top  );
+                    bottomWall.Depth = m_blockSurrounding.Last().Depth + 0.001f;
+                    topWall.Depth = m_blockSurrounding.Last().Depth + 0.001f;
 
                     
                  
-                    m_blockSurrounding.Add(tempSpr1);
-                    m_blockSurrounding.Add(tempSpr2);
-                    m_blocks.Add(temp);    
+                    m_blockSurrounding.Add(bottomWall);
+                    m_blockSurrounding.Add(topWall);
+                    m_blocks.Add(nextRect);    
                 }
 
             }

@@ -104,8 +104,8 @@ namespace Screens
             spr.SurfaceScale = new Vector2(SceneRenderer.GetRand(650, 1500), SceneRenderer.GetRand(90, 200));
             // The right edge of the last building. The new one starts after a gap of spacing times
             // 0.7 to 1, so the gap shrinks by up to 30% at random.
-            float val = m_buildings.Last().Position.X + m_buildings.Last().SurfaceScale.X / 2;
-            spr.Position = new Vector2(val + spr.SurfaceScale.X / 2 + m_BuildingSpacing.GetVal(difficulty) * SceneRenderer.GetRand(0.7f, 1f), SceneRenderer.GetScreenDim().Y - (spr.SurfaceScale.Y / 2));
+            float lastRight = m_buildings.Last().Position.X + m_buildings.Last().SurfaceScale.X / 2;
+            spr.Position = new Vector2(lastRight + spr.SurfaceScale.X / 2 + m_BuildingSpacing.GetVal(difficulty) * SceneRenderer.GetRand(0.7f, 1f), SceneRenderer.GetScreenDim().Y - (spr.SurfaceScale.Y / 2));
         }
 
         /// Jumper constructor.
@@ -164,8 +164,8 @@ namespace Screens
             {
                 building = SpriteManager.GetSprite("images/games/jumperSprites", new Rectangle(253, 0, 1, 164), new Vector2(), 100);
                 building.SurfaceScale = new Vector2(SceneRenderer.GetRand(500, 1000), SceneRenderer.GetRand(90, 200));
-                float val = m_buildings.Last().Position.X + m_buildings.Last().SurfaceScale.X / 2;
-                building.Position = new Vector2(val + building.SurfaceScale.X / 2 + this.m_BuildingSpacing.GetVal(Game1.Difficulty) * SceneRenderer.GetRand(0.7f, 1f), SceneRenderer.GetScreenDim().Y - (building.SurfaceScale.Y / 2));
+                float lastRight = m_buildings.Last().Position.X + m_buildings.Last().SurfaceScale.X / 2;
+                building.Position = new Vector2(lastRight + building.SurfaceScale.X / 2 + this.m_BuildingSpacing.GetVal(Game1.Difficulty) * SceneRenderer.GetRand(0.7f, 1f), SceneRenderer.GetScreenDim().Y - (building.SurfaceScale.Y / 2));
                 m_buildings.Add(building);
             }
 
@@ -215,15 +215,15 @@ namespace Screens
         public void InitControlHelpers()
         {
             m_controlHelpers = new List<RenderSprite>();
-            Vector2 resultButtonPos = new Vector2(70, 140);
+            Vector2 controlPos = new Vector2(70, 140);
 
             if (GameControls.IsLeft())
             {
-                m_controlHelpers.Add(ButtonCreator.GetButton(Buttons.LeftTrigger, 50, resultButtonPos, 2000));
+                m_controlHelpers.Add(ButtonCreator.GetButton(Buttons.LeftTrigger, 50, controlPos, 2000));
             }
             else
             {
-                m_controlHelpers.Add(ButtonCreator.GetButton(Buttons.RightTrigger, 50, resultButtonPos, 2000));
+                m_controlHelpers.Add(ButtonCreator.GetButton(Buttons.RightTrigger, 50, controlPos, 2000));
             }
             m_controlHelperText = "Jump";
         }
@@ -451,7 +451,7 @@ namespace Screens
             {
                 // Points are earned at m_fSpeedScaler per second. For example, at speed 2 that is
                 // 2 points per second, so faster play scores faster.
-                this.AddScore((float)(gameTime.FractionOfSecond * this.m_fSpeedScaler));
+                this.AddScore(gameTime.FractionOfSecond * this.m_fSpeedScaler);
 
                 for (int i = 0; i < m_clouds.Count; i++)
                 {
@@ -474,7 +474,7 @@ namespace Screens
                 // Move them, 400 wide at 500 scaler is optimal
                 if (!m_bFail)
                 {
-                    m_buildings[i].Position += SECONDARYSCALER * this.m_fSpeedScaler * gameTime.FractionOfSecond * new Vector2(-400, 0);
+                    m_buildings[i].Position += SECONDARYSCALER * this.m_fSpeedScaler * gameTime.FractionOfSecond * new Vector2(-BUILDING_SPEED, 0);
                 }
 
                 // Overlap test against one building: the sprite's box overlaps it horizontally and
@@ -524,10 +524,10 @@ namespace Screens
             // Generate new buildings
             if (m_buildings[0].Position.X + m_buildings[0].SurfaceScale.X / 2 < 0)
             {
-                RenderSprite resultant = m_buildings[0];
+                RenderSprite recycled = m_buildings[0];
                 m_buildings.RemoveAt(0);
-                GenerateBuilding(Game1.Difficulty, resultant);
-                m_buildings.Add(resultant);
+                GenerateBuilding(Game1.Difficulty, recycled);
+                m_buildings.Add(recycled);
             }
 
 

@@ -87,7 +87,7 @@ namespace Screens {
             m_lives = new List<RenderSprite>();
             for (int i = 0; i < NUM_LIVES; i++) {
                 // Life icons reuse the character image, scaled down and laid out 50 pixels apart.
-                m_lives.Add(new RenderSprite(m_spr.GetSpriteImage(), new Vector2(50,50), CHAR_SPEED));
+                m_lives.Add(new RenderSprite(m_spr.GetSpriteImage(), new Vector2(50,50), 1000f));
                 m_lives[i].WidthScale = 30;
                 m_lives[i].Position = new Vector2(50 + 50*i, 50);
             }
@@ -99,11 +99,11 @@ namespace Screens {
 
         public void InitControlHelpers() {
             m_controlHelpers = new List<RenderSprite>();
-            Vector2 p = new Vector2(70, 140);
+            Vector2 controlPos = new Vector2(70, 140);
             if (GameControls.IsLeft()) {
-                m_controlHelpers.Add(ButtonCreator.GetButton(Buttons.LeftStick, 80, p, 2000f));
+                m_controlHelpers.Add(ButtonCreator.GetButton(Buttons.LeftStick, 80, controlPos, 2000f));
             } else {
-                m_controlHelpers.Add(ButtonCreator.GetButton(Buttons.RightStick, 80, p, 2000f));
+                m_controlHelpers.Add(ButtonCreator.GetButton(Buttons.RightStick, 80, controlPos, 2000f));
             }
             m_controlHelperText = "Avoid Balls";
         }
@@ -144,7 +144,7 @@ namespace Screens {
                 dir.Normalize();
                 // Movement scales with stick length raised to Sensitivity; a speed floor of 0.5
                 // keeps the character responsive at low difficulty.
-                m_spr.Position = m_spr.Position + dir*(float)(Math.Pow((double)(stick.Length()), GameControls.Sensitivity))*CHAR_SPEED*gameTime.FractionOfSecond*Math.Max(0.5f, m_fGameSpeed);
+                m_spr.Position = m_spr.Position + dir*(float)(Math.Pow(stick.Length(), GameControls.Sensitivity))*CHAR_SPEED*gameTime.FractionOfSecond*Math.Max(0.5f, m_fGameSpeed);
             }
             if (!ControlManager.ControlConn(ControlManager.ActiveMenuIndex) || ControlManager.PressedStart(ControlManager.ActiveMenuIndex)) {
                 new PauseScreen();
