@@ -199,10 +199,9 @@ namespace Screens
 
         private void MoveLeft(float f, TimeTracker gameTime)
         {
-            RenderSprite character = m_character.Sprite;
             // Speed scales with stick deflection f and frame time, up to SPEED_HORIZ units per
             // second.
-            character.Position += gameTime.FractionOfSecond * new Vector2(-f * Basket.SPEED_HORIZ, 0);
+            m_character.Sprite.Position += gameTime.FractionOfSecond * new Vector2(-f * Basket.SPEED_HORIZ, 0);
             // The character leans toward the direction of travel; Update eases the rotation toward
             // this goal.
             m_fGoalAngle = 0.3f;
@@ -210,8 +209,7 @@ namespace Screens
 
         private void MoveRight(float f, TimeTracker gameTime)
         {
-            RenderSprite character = m_character.Sprite;
-            character.Position += gameTime.FractionOfSecond * new Vector2(f * Basket.SPEED_HORIZ, 0);
+            m_character.Sprite.Position += gameTime.FractionOfSecond * new Vector2(f * Basket.SPEED_HORIZ, 0);
             m_fGoalAngle = -0.3f;
         }
 

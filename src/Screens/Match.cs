@@ -179,40 +179,34 @@ namespace Screens
         private void PopulateParts(int xPos, int yPos, int width)
         {
             Vector2 pos = new Vector2(120, 250);
-            int height = 79;
+            int headHeight = 79;
             int bodyHeight = 56;
             int feetHeight = 40;
             float scale = 2;
 
             // The head crop starts one pixel down and is one pixel shorter, so it spans yPos+1 to
             // yPos+78.
-            m_matcherSpritesHeads.Add(SpriteManager.GetSprite("images/games/matchSprites", new Rectangle(xPos, yPos + 1, width, height - 1), pos, 100));
-            RenderSprite renderSprite = m_matcherSpritesHeads.Last();
-            renderSprite.SurfaceScale *= scale;
+            m_matcherSpritesHeads.Add(SpriteManager.GetSprite("images/games/matchSprites", new Rectangle(xPos, yPos + 1, width, headHeight - 1), pos, 100));
+            m_matcherSpritesHeads.Last().SurfaceScale *= scale;
 
             // The body sits about 2*68-3 = 133 below the head position; the feet below use 2*117-6
             // = 228.
-            m_matcherSpritesBodies.Add(SpriteManager.GetSprite("images/games/matchSprites", new Rectangle(xPos, yPos + height + 1, width, bodyHeight), pos + new Vector2(0, -1 + (scale * 68) - 2), 100));
-            renderSprite = m_matcherSpritesBodies.Last();
-            renderSprite.SurfaceScale *= scale;
+            m_matcherSpritesBodies.Add(SpriteManager.GetSprite("images/games/matchSprites", new Rectangle(xPos, yPos + headHeight + 1, width, bodyHeight), pos + new Vector2(0, -1 + (scale * 68) - 2), 100));
+            m_matcherSpritesBodies.Last().SurfaceScale *= scale;
 
-            m_matcherSpritesFeet.Add(SpriteManager.GetSprite("images/games/matchSprites", new Rectangle(xPos, yPos + height + (bodyHeight + 1) + 1, width, feetHeight), pos + new Vector2(0, -2 + (scale * 117) - 4), 100));
-            renderSprite = m_matcherSpritesFeet.Last();
-            renderSprite.SurfaceScale *= scale;
+            m_matcherSpritesFeet.Add(SpriteManager.GetSprite("images/games/matchSprites", new Rectangle(xPos, yPos + headHeight + (bodyHeight + 1) + 1, width, feetHeight), pos + new Vector2(0, -2 + (scale * 117) - 4), 100));
+            m_matcherSpritesFeet.Last().SurfaceScale *= scale;
 
             // Player pieces reuse the target piece's image shifted 220 right, so an equal image
             // reference is enough to detect a match.
             m_playerSpritesHeads.Add(new RenderSprite(m_matcherSpritesHeads.Last().GetSpriteImage(), m_matcherSpritesHeads.Last().Position + new Vector2(220, 0), 100));
-            renderSprite = m_playerSpritesHeads.Last();
-            renderSprite.SurfaceScale *= scale;
+            m_playerSpritesHeads.Last().SurfaceScale *= scale;
 
             m_playerSpritesBodies.Add(new RenderSprite(m_matcherSpritesBodies.Last().GetSpriteImage(), m_matcherSpritesBodies.Last().Position + new Vector2(220, 0), 100));
-            renderSprite = m_playerSpritesBodies.Last();
-            renderSprite.SurfaceScale *= scale;
+            m_playerSpritesBodies.Last().SurfaceScale *= scale;
 
             m_playerSpritesFeet.Add(new RenderSprite(m_matcherSpritesFeet.Last().GetSpriteImage(), m_matcherSpritesFeet.Last().Position + new Vector2(220, 0), 100));
-            renderSprite = m_playerSpritesFeet.Last();
-            renderSprite.SurfaceScale *= scale;
+            m_playerSpritesFeet.Last().SurfaceScale *= scale;
 
         }
         
@@ -355,7 +349,7 @@ namespace Screens
         {
             if (Game1.PreTimer <= 0 && Game1.ModeTimer <= 0)
             {
-                // The truncating cast drops fractions each frame, so a slow frame rate loses a
+                // The truncating cast drops fractions each frame, so a fast frame rate loses a
                 // little less time.
                 m_iTimer -= (int)(LoseTimerSpeed() * gameTime.ElapsedMilli);
                 if (m_iTimer > 0)

@@ -138,7 +138,7 @@ namespace Screens
             {
                 // Life icons reuse the idle turret image and are laid out 50 px apart from (50,
                 // 50).
-                m_lives.Add(new RenderSprite(m_sprNoShoot.Sprite.GetSpriteImage(), new Vector2(50, 50), BULLET_SPEED));
+                m_lives.Add(new RenderSprite(m_sprNoShoot.Sprite.GetSpriteImage(), new Vector2(50, 50), 1000f));
                 m_lives[a].WidthScale = 50f;
                 m_lives[a].Position = new Vector2(50 + 50 * a, 50);
             }
@@ -200,7 +200,7 @@ namespace Screens
             enemy.Color = new Color(SceneRenderer.GetRand(0, 1), SceneRenderer.GetRand(0, 1), SceneRenderer.GetRand(0,1f));
 
             // Picks a random point along the screen perimeter, walking top, right, bottom, then
-            // left. On a 1280x720 screen, 1500 maps to (1280, 220) on the right edge.
+            // left. On the 480x640 screen, 600 maps to (480, 120) on the right edge.
             float pos = SceneRenderer.GetRand(0f, 2f * (SceneRenderer.GetScreenDim().X + SceneRenderer.GetScreenDim().Y));
             if (pos < SceneRenderer.GetScreenDim().X)
             {
@@ -386,7 +386,7 @@ namespace Screens
             {
                 m_iBulletSpawnTimer -= gameTime.ElapsedMilli;
             }
-            m_iEnemySpawnTimer -= (int)gameTime.ElapsedMilli;
+            m_iEnemySpawnTimer -= gameTime.ElapsedMilli;
             // The countdown is replaced rather than carried over, so any overshoot below zero is
             // dropped.
             if (m_iEnemySpawnTimer < 0)

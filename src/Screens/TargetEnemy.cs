@@ -36,7 +36,7 @@ namespace Screens
 
             // t follows one sine period: 0.5 at timer 0, 1 at a quarter, 0 at three quarters. The
             // sprite therefore swings between the two points.
-            float t = (float)(Math.Sin(2 * (float)Math.PI * ((float)m_iTimer / (float)m_iTransitionTime)) + 1.0) / 2.0f;
+            float t = (float)(Math.Sin(2 * (float)Math.PI * ((float)m_iTimer / m_iTransitionTime)) + 1.0) / 2.0f;
             m_sprite.Sprite.Position = t * m_vStartPos + (1 - t) * m_vEndPos;
             // Delay before turning red. Difficulty 0 gives 7000 ms, 70 gives 3500 ms, and 126 or
             // higher hits the 700 ms floor.
@@ -54,7 +54,7 @@ namespace Screens
                 m_iTimer -= m_iTransitionTime;
             }
 
-            float t = (float)(Math.Sin(2 * (float)Math.PI * ((float)m_iTimer / (float)m_iTransitionTime)) + 1.0) / 2.0f;
+            float t = (float)(Math.Sin(2 * (float)Math.PI * ((float)m_iTimer / m_iTransitionTime)) + 1.0) / 2.0f;
             m_sprite.Sprite.Position = t * m_vStartPos + (1 - t) * m_vEndPos;
             m_sprite.Update(gameTime);
 

@@ -125,7 +125,7 @@ namespace Screens
                 SceneRenderer.GetCameraPosition(), 0);
             m_bg.SurfaceScale = SceneRenderer.GetScreenDim();
 
-            m_damage = SpriteManager.GetSprite("images/whitesquare", SceneRenderer.GetCameraPosition(), SPEED);
+            m_damage = SpriteManager.GetSprite("images/whitesquare", SceneRenderer.GetCameraPosition(), 1000f);
             m_damage.SurfaceScale = SceneRenderer.GetScreenDim();
             m_damage.Color = Color.Red;
 
@@ -151,10 +151,10 @@ namespace Screens
             for (int i = 0; i < NUM_LIVES; i++)
             {
                 m_lives.Add(SpriteManager.GetSprite("images/games/targetSprites", new Rectangle(98, 206, 50, 50),
-                    new Vector2(TOUCH_LENIENCY, TOUCH_LENIENCY), SPEED));
-                m_lives[i].WidthScale = TOUCH_LENIENCY;
+                    new Vector2(50, 50), 1000f));
+                m_lives[i].WidthScale = 50;
                 // Life icons sit at x 50, 100 and 150.
-                m_lives[i].Position = new Vector2(50 + 50 * i, TOUCH_LENIENCY);
+                m_lives[i].Position = new Vector2(50 + 50 * i, 50);
             }
 
             m_targetHit = SoundManager.GetSoundEffect("sounds/targetHit");
@@ -225,25 +225,25 @@ namespace Screens
                 // Speed is 1000 px/s at full tilt, scaled by tilt raised to Sensitivity. Half tilt
                 // with Sensitivity 2 gives 250 px/s.
                 m_spr.Position += (SPEED) * velocity *
-                    (float)Math.Pow((double)stick.Length(), (double)GameControls.Sensitivity) * gameTime.FractionOfSecond;
+                    (float)Math.Pow(stick.Length(), GameControls.Sensitivity) * gameTime.FractionOfSecond;
                 
                 // Keep the crosshair 50 pixels from every screen edge.
-                if (m_spr.Position.X < TOUCH_LENIENCY)
+                if (m_spr.Position.X < 50)
                 {
-                    m_spr.Position = new Vector2(TOUCH_LENIENCY, m_spr.Position.Y);
+                    m_spr.Position = new Vector2(50, m_spr.Position.Y);
                 }
-                else if (m_spr.Position.X > SceneRenderer.GetScreenDim().X - TOUCH_LENIENCY)
+                else if (m_spr.Position.X > SceneRenderer.GetScreenDim().X - 50)
                 {
-                    m_spr.Position = new Vector2(SceneRenderer.GetScreenDim().X - TOUCH_LENIENCY, m_spr.Position.Y);
+                    m_spr.Position = new Vector2(SceneRenderer.GetScreenDim().X - 50, m_spr.Position.Y);
                 }
 
-                if (m_spr.Position.Y < TOUCH_LENIENCY)
+                if (m_spr.Position.Y < 50)
                 {
-                    m_spr.Position = new Vector2(m_spr.Position.X, TOUCH_LENIENCY);
+                    m_spr.Position = new Vector2(m_spr.Position.X, 50);
                 }
-                else if (m_spr.Position.Y > SceneRenderer.GetScreenDim().Y - TOUCH_LENIENCY)
+                else if (m_spr.Position.Y > SceneRenderer.GetScreenDim().Y - 50)
                 {
-                    m_spr.Position = new Vector2(m_spr.Position.X, SceneRenderer.GetScreenDim().Y - TOUCH_LENIENCY);
+                    m_spr.Position = new Vector2(m_spr.Position.X, SceneRenderer.GetScreenDim().Y - 50);
                 }
             }
 
