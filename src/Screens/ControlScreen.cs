@@ -143,16 +143,16 @@ namespace Screens
 				m_text.Add("       - Release to go down");
 				m_textPos.Add(new Vector2(75, 190));
 
-				Buttons rightButtonType = Buttons.RightTrigger;
-				Buttons leftButtonType = Buttons.A;
+				Buttons triggerButtonType = Buttons.RightTrigger;
+				Buttons faceButtonType = Buttons.A;
 				if (isLeft)
 				{
-					rightButtonType = Buttons.LeftTrigger;
-					leftButtonType = Buttons.X;
+					triggerButtonType = Buttons.LeftTrigger;
+					faceButtonType = Buttons.X;
 				}
-				m_sprites.Add(ButtonCreator.GetButton(rightButtonType, 48, new Vector2(50, 175), 100));
+				m_sprites.Add(ButtonCreator.GetButton(triggerButtonType, 48, new Vector2(50, 175), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
-				m_sprites.Add(ButtonCreator.GetButton(leftButtonType, 48, new Vector2(134, 175), 100));
+				m_sprites.Add(ButtonCreator.GetButton(faceButtonType, 48, new Vector2(134, 175), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
 			else if (ownerType is Jumper)
@@ -177,16 +177,16 @@ namespace Screens
 				m_text.Add("or      - Jump");
 				m_textPos.Add(new Vector2(75, 150));
 
-				Buttons rightButtonType = Buttons.RightTrigger;
-				Buttons leftButtonType = Buttons.A;
+				Buttons triggerButtonType = Buttons.RightTrigger;
+				Buttons faceButtonType = Buttons.A;
 				if (isLeft)
 				{
-					rightButtonType = Buttons.LeftTrigger;
-					leftButtonType = Buttons.X;
+					triggerButtonType = Buttons.LeftTrigger;
+					faceButtonType = Buttons.X;
 				}
-				m_sprites.Add(ButtonCreator.GetButton(rightButtonType, 48, new Vector2(50, 175), 100));
+				m_sprites.Add(ButtonCreator.GetButton(triggerButtonType, 48, new Vector2(50, 175), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
-				m_sprites.Add(ButtonCreator.GetButton(leftButtonType, 48, new Vector2(134, 175), 100));
+				m_sprites.Add(ButtonCreator.GetButton(faceButtonType, 48, new Vector2(134, 175), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
 			else if (ownerType is Match)
@@ -251,17 +251,17 @@ namespace Screens
 				// Rebinds buttonType from the stick to the trigger for the second hint row. The
 				// stick hint has already been added at this point.
 				buttonType = Buttons.RightTrigger;
-				Buttons leftButtonType = Buttons.A;
+				Buttons faceButtonType = Buttons.A;
 				if (isLeft)
 				{
 					buttonType = Buttons.LeftTrigger;
-					leftButtonType = Buttons.X;
+					faceButtonType = Buttons.X;
 				}
 				m_text.Add("or      - Change Part");
 				m_textPos.Add(new Vector2(75, 195));
 				m_sprites.Add(ButtonCreator.GetButton(buttonType, 48, new Vector2(50, 220), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
-				m_sprites.Add(ButtonCreator.GetButton(leftButtonType, 48, new Vector2(134, 220), 100));
+				m_sprites.Add(ButtonCreator.GetButton(faceButtonType, 48, new Vector2(134, 220), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
 			else if (ownerType is SpinShooter)
@@ -439,16 +439,16 @@ namespace Screens
 				m_text.Add("Avoid the cave walls\nby holding      or       to\nfly upward and releasing\nto fly down");
 				m_textPos.Add(new Vector2(40, 100));
 
-				Buttons rightButtonType = Buttons.RightTrigger;
-				Buttons leftButtonType = Buttons.A;
+				Buttons triggerButtonType = Buttons.RightTrigger;
+				Buttons faceButtonType = Buttons.A;
 				if (isLeft)
 				{
-					rightButtonType = Buttons.LeftTrigger;
-					leftButtonType = Buttons.X;
+					triggerButtonType = Buttons.LeftTrigger;
+					faceButtonType = Buttons.X;
 				}
-				m_sprites.Add(ButtonCreator.GetButton(rightButtonType, 40, new Vector2(230, 165), 100));
+				m_sprites.Add(ButtonCreator.GetButton(triggerButtonType, 40, new Vector2(230, 165), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
-				m_sprites.Add(ButtonCreator.GetButton(leftButtonType, 40, new Vector2(315, 165), 100));
+				m_sprites.Add(ButtonCreator.GetButton(faceButtonType, 40, new Vector2(315, 165), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
 			else if (ownerType is Jumper)
@@ -467,16 +467,16 @@ namespace Screens
 				m_text.Add("Tap      or      to jump and\navoid falling off roofs");
 				m_textPos.Add(new Vector2(40, 100));
 
-				Buttons rightButtonType = Buttons.RightTrigger;
-				Buttons leftButtonType = Buttons.A;
+				Buttons triggerButtonType = Buttons.RightTrigger;
+				Buttons faceButtonType = Buttons.A;
 				if (isLeft)
 				{
-					rightButtonType = Buttons.LeftTrigger;
-					leftButtonType = Buttons.X;
+					triggerButtonType = Buttons.LeftTrigger;
+					faceButtonType = Buttons.X;
 				}
-				m_sprites.Add(ButtonCreator.GetButton(rightButtonType, 40, new Vector2(125, 125), 100));
+				m_sprites.Add(ButtonCreator.GetButton(triggerButtonType, 40, new Vector2(125, 125), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
-				m_sprites.Add(ButtonCreator.GetButton(leftButtonType, 40, new Vector2(207, 125), 100));
+				m_sprites.Add(ButtonCreator.GetButton(faceButtonType, 40, new Vector2(207, 125), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
 			else if (ownerType is Match)
@@ -528,15 +528,15 @@ namespace Screens
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 
 				buttonType = Buttons.RightTrigger;
-				Buttons leftButtonType = Buttons.A;
+				Buttons faceButtonType = Buttons.A;
 				if (isLeft)
 				{
 					buttonType = Buttons.LeftTrigger;
-					leftButtonType = Buttons.X;
+					faceButtonType = Buttons.X;
 				}
 				m_sprites.Add(ButtonCreator.GetButton(buttonType, 40, new Vector2(305, 210), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
-				m_sprites.Add(ButtonCreator.GetButton(leftButtonType, 40, new Vector2(390, 210), 100));
+				m_sprites.Add(ButtonCreator.GetButton(faceButtonType, 40, new Vector2(390, 210), 100));
 				m_growerStartSizes.Add(m_sprites.Last().WidthScale);
 			}
 			else if (ownerType is SpinShooter)

@@ -234,9 +234,9 @@ namespace Screens
         private static Vector2 ConvertSize(Vector2 v)
         {
             Rectangle dest = GetSubScreenRect();
-            Vector2 w = SceneRenderer.GetScreenDim();
-            v.X = (float)dest.Width / w.X * v.X;
-            v.Y = (float)dest.Height / w.Y * v.Y;
+            Vector2 screenDim = SceneRenderer.GetScreenDim();
+            v.X = dest.Width / screenDim.X * v.X;
+            v.Y = dest.Height / screenDim.Y * v.Y;
             return v;
         }
 
@@ -258,18 +258,17 @@ namespace Screens
         private static Vector2 ConvertSizeBack(Vector2 v)
         {
             Rectangle dest = GetSubScreenRect();
-            Vector2 w = SceneRenderer.GetScreenDim();
-            v.X = (float)w.X / dest.Width * v.X;
-            v.Y = (float)w.Y / dest.Height * v.Y;
+            Vector2 screenDim = SceneRenderer.GetScreenDim();
+            v.X = screenDim.X / dest.Width * v.X;
+            v.Y = screenDim.Y / dest.Height * v.Y;
             return v;
         }
 
         public static bool TappedRect(Rectangle r)
         {
-            // Despite the name, this is the rectangle's top-left corner, not its centre.
-            Vector2 center = ConvertPoint(new Vector2(r.X, r.Y));
+            Vector2 topLeft = ConvertPoint(new Vector2(r.X, r.Y));
             Vector2 size = ConvertSize(new Vector2(r.Width, r.Height));
-            return ControlManager.TappedRect(new Rectangle((int)center.X, (int)center.Y, (int)size.X, (int)size.Y));
+            return ControlManager.TappedRect(new Rectangle((int)topLeft.X, (int)topLeft.Y, (int)size.X, (int)size.Y));
         }
 
         public static bool TappedRect(RenderSprite spr)

@@ -31,7 +31,7 @@ namespace Screens
         RenderSprite m_selectionMethod, m_clickMethod;
         string m_selectionText;
 
-        RenderSprite m_changeDiff;
+        RenderSprite m_changeMode;
 
         bool m_bSetStart, m_bStarted;
         RenderSprite m_openMenu;
@@ -98,7 +98,7 @@ namespace Screens
    
             }
 
-            m_changeDiff = ButtonCreator.GetButton(Buttons.Back, 80, new Vector2(), 100);
+            m_changeMode = ButtonCreator.GetButton(Buttons.Back, 80, new Vector2(), 100);
 
 
             m_openMenu = ButtonCreator.GetButton(Buttons.Start, 100, new Vector2(), 100);
@@ -127,7 +127,7 @@ namespace Screens
 
             m_modes[0].Color = Color.Lime;
 
-            m_changeDiff.Position = m_modes[0].Position +new Vector2(0, 50);
+            m_changeMode.Position = m_modes[0].Position +new Vector2(0, 50);
             m_openMenu.Position = m_top.Position + new Vector2(0, 500);
 
             
@@ -143,20 +143,20 @@ namespace Screens
             m_iconOrder.Add(2); m_iconOrder.Add(7); m_iconOrder.Add(4); m_iconOrder.Add(8); 
 
             // Lays out a 3x3 grid 130 px apart around the camera. The right side is shifted 60 px
-            // further left than the left side (differ -70 vs -10).
+            // further left than the left side (xOffset -70 vs -10).
             for (int i = 0; i < 9; i++)
             {
-                float differ = -10;
+                float xOffset = -10;
                 if (!GameControls.IsLeft())
                 {
-                    differ = -70;
+                    xOffset = -70;
                 }
-                int iIndex = m_iconOrder[i];
+                int iGameId = m_iconOrder[i];
 
                 // Atlas cells are 80 px apart with a 1 px border, giving a 78x78 tile. For
                 // example, game 7 maps to column 1, row 2, so the source is (81, 161).
-                m_icons.Add(new SineModulatedSprite(SpriteManager.GetSprite("images/gameIcons", new Rectangle(80 * ((iIndex) % 3) + 1, 80 * (iIndex / 3) + 1, 78, 78), 
-                    SceneRenderer.GetCameraPosition() + new Vector2(differ - STARTSCALE + 20 + (130) * (i % 3), -130 + (130) * (i / 3)), 100), 400, STARTSCALE, STARTSCALE,false));
+                m_icons.Add(new SineModulatedSprite(SpriteManager.GetSprite("images/gameIcons", new Rectangle(80 * ((iGameId) % 3) + 1, 80 * (iGameId / 3) + 1, 78, 78), 
+                    SceneRenderer.GetCameraPosition() + new Vector2(xOffset - STARTSCALE + 20 + (130) * (i % 3), -130 + (130) * (i / 3)), 100), 400, STARTSCALE, STARTSCALE,false));
 
                 // Trial mode locks grid slots 5 to 8. Unlocked slots hold null, so m_locks[i] ==
                 // null is the "playable" test used everywhere.
@@ -212,13 +212,13 @@ namespace Screens
                 case 0:
                     {
                         // Counts the playable slots, excluding slot 0, to size the random range.
-                        int iRandIndex = 0;
+                        int iEligibleCount = 0;
 
                         for (int i = 1; i < m_locks.Count; i++)
                         {
                             if (m_locks[i] == null || !m_isTrial)
                             {
-                                iRandIndex++;
+                                iEligibleCount++;
                             }
                         }
 
@@ -228,19 +228,19 @@ namespace Screens
                         // assumes the left side has already picked.
                         if (GameControls.IsLeft() && m_iRightSelected > 0)
                         {
-                            iRandIndex--;
+                            iEligibleCount--;
                         }
                         if (!GameControls.IsLeft())
                         {
-                            iRandIndex--;
+                            iEligibleCount--;
                         }
 
 
-                        // Draws in [0, iRandIndex). The loop below walks the same eligible slots
+                        // Draws in [0, iEligibleCount). The loop below walks the same eligible slots
                         // and recurses on the iRand-th one, so the count above and the filter
                         // below must stay in step. If they drift, no slot is hit and nothing
                         // starts.
-                        int iRand = (int)SceneRenderer.GetRand(0, iRandIndex);
+                        int iRand = (int)SceneRenderer.GetRand(0, iEligibleCount);
 
 
                         for (int i = 1; i < m_locks.Count; i++)
@@ -311,10 +311,10 @@ namespace Screens
 
             m_top.Draw(gameTime);
 
-            m_changeDiff.Draw(gameTime);
+            m_changeMode.Draw(gameTime);
             m_openMenu.Draw(gameTime);
 
-            SceneRenderer.DrawString(fonts.ButtonFont, m_menuText, m_openMenu.Position + new Vector2(-SceneRenderer.GetStringWidth(fonts.ButtonFont, m_menuText) / 2, 5), Color.White, STARTSCALE);
+            SceneRenderer.DrawString(fonts.ButtonFont, m_menuText, m_openMenu.Position + new Vector2(-SceneRenderer.GetStringWidth(fonts.ButtonFont, m_menuText) / 2, 5), Color.White, 110);
 
             SceneRenderer.DrawString(fonts.BigFont, m_selectionText, m_selectionMethod.Position - new Vector2(130, 20), Color.Black, 100);
             m_selectionMethod.Draw(gameTime);
@@ -411,8 +411,8 @@ namespace Screens
                 // on SpawnSpawnSprite having run whenever m_bConfirmSelect is set.
                 Vector2 vDiff = m_spawnSprite.Position - m_goalPosition;
 
-                Vector2 vToGoal = vDiff;
-                vToGoal.Normalize();
+                Vector2 vFromGoal = vDiff;
+                vFromGoal.Normalize();
 
                 if (vDiff.LengthSquared() < gameTime.FractionOfSecond * 500 * (gameTime.FractionOfSecond * 800))
                 {
@@ -420,7 +420,7 @@ namespace Screens
                 }
                 else
                 {
-                    m_spawnSprite.Position -= gameTime.FractionOfSecond * 800 * vToGoal;
+                    m_spawnSprite.Position -= gameTime.FractionOfSecond * 800 * vFromGoal;
                 }
             }
 
@@ -458,13 +458,13 @@ namespace Screens
             if (Game1.LivesModeOn)
             {
                 m_modes[0].Color = Color.Lime;
-                m_changeDiff.Position = m_modes[0].Position + new Vector2(0, 50);
+                m_changeMode.Position = m_modes[0].Position + new Vector2(0, 50);
                 m_modes[1].Color = Color.Gray;
             }
             else
             {
                 m_modes[1].Color = Color.Lime;
-                m_changeDiff.Position = m_modes[1].Position + new Vector2(0, 50);
+                m_changeMode.Position = m_modes[1].Position + new Vector2(0, 50);
                 m_modes[0].Color = Color.Gray;
             }
 
@@ -684,8 +684,8 @@ namespace Screens
             }
 
             // For the right side, both the start and goal x are mirrored across the screen width,
-            // and the art is flipped. For example, with a width of 1280, the goal at 200 becomes
-            // 1080. Grid slot 0 keeps its facing.
+            // and the art is flipped. For example, with the width of 480, the goal at 200 becomes
+            // 280. Grid slot 0 keeps its facing.
             if (!GameControls.IsLeft())
             {
                 if (m_iIndex != 0)
@@ -713,14 +713,14 @@ namespace Screens
 
             if (m_iIndex >= 0)
             {
-                float differ = -10;
+                float xOffset = -10;
                 if (!GameControls.IsLeft())
                 {
-                    differ = -70;
+                    xOffset = -70;
                 }
                 // Puts the confirmed icon back in its grid cell. Uses the same formula as the
                 // constructor, and here m_iIndex is a grid index.
-                m_icons[m_iIndex].Sprite.Position = SceneRenderer.GetCameraPosition() + new Vector2(differ - STARTSCALE + 20 + (130) * (m_iIndex % 3), -130 + (130) * (m_iIndex / 3));
+                m_icons[m_iIndex].Sprite.Position = SceneRenderer.GetCameraPosition() + new Vector2(xOffset - STARTSCALE + 20 + (130) * (m_iIndex % 3), -130 + (130) * (m_iIndex / 3));
             }
         }
 
